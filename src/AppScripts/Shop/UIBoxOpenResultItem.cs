@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIBoxOpenResultItem : MonoBehaviour
+{
+    public Text curPiece;
+    public Image icon;
+    public Text name;
+    public List<GameObject> qualityBacks;
+    public List<GameObject> qualityTexts;
+
+    public void SetQualtity(ItemQuality qualtity)
+    {
+        for (int i = 0; i < qualityBacks.Count; i++)
+        {
+            if (i == (int)qualtity)
+            {
+                qualityBacks[i].SetActive(true);
+            }
+            else
+            {
+                qualityBacks[i].SetActive(false);
+            }
+        }
+        for (int i = 0; i < qualityTexts.Count; i++)
+        {
+            if (i == (int)qualtity)
+            {
+                qualityTexts[i].SetActive(true);
+            }
+            else
+            {
+
+                qualityTexts[i].SetActive(false);
+            }
+        }
+    }
+}

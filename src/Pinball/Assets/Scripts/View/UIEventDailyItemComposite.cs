@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UIEventDailyItemComposite : MonoBehaviour
+{
+    public UIEventDailyItem common;
+    public UIEventDailyItem last;
+}

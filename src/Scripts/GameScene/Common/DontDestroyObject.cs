@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DontDestroyObject : MonoBehaviour
+{
+    void Awake()
+    {
+        DontDestroyOnLoad(transform.gameObject);
+    }
+}
