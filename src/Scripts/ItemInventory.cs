@@ -55,7 +55,7 @@ public class ItemInventory
         List<Item> ownItems = new List<Item>();
         for (int i = 0; i < m_Items.Count; i++)
         {
-            if (m_Items[i].ItemTable.Quality == quality && m_Items[i].ItemTable.IsBox == ItemIsBox.Off)
+            if (m_Items[i].ItemTable.Quality == quality && m_Items[i].ItemTable.IsBox == YesOrNo.No)
             {
                 ownItems.Add(m_Items[i]);
                 if (m_Items[i].Piece < m_Items[i].ItemTable.Piece)
@@ -144,7 +144,7 @@ public class ItemInventory
             for (int j = 0; j < types.Length; j++)
             {
                 Item item = GetItem(allItems[i].Id);
-                if(item == null && allItems[i].Type == types[j] && allItems[i].IsBox == ItemIsBox.Off)
+                if(item == null && allItems[i].Type == types[j] && allItems[i].IsBox == YesOrNo.No)
                 {
                     items.Add(allItems[i]);
                 }
@@ -178,12 +178,12 @@ public class ItemInventory
                 Item item = GetItem(allItems[i].Id);
                 if (item == null)
                 {
-                    if(allItems[i].Quality == quality && allItems[i].IsBox == ItemIsBox.Off)
+                    if(allItems[i].Quality == quality && allItems[i].IsBox == YesOrNo.No)
                     {
                         unOwnedItems.Add(allItems[i]);
                     }
                 }
-                else if(item.ItemTable.Quality == quality && item.Piece < item.ItemTable.Piece && item.ItemTable.IsBox == ItemIsBox.Off)
+                else if(item.ItemTable.Quality == quality && item.Piece < item.ItemTable.Piece && item.ItemTable.IsBox == YesOrNo.No)
                 {
                     unOwnedItems.Add(item.ItemTable);
                 }
@@ -215,12 +215,12 @@ public class ItemInventory
                 Item item = GetItem(allItems[i].Id);
                 if (item == null)
                 {
-                    if (allItems[i].IsBox == ItemIsBox.Off)
+                    if (allItems[i].IsBox == YesOrNo.No)
                     {
                         unOwnedItems.Add(allItems[i]);
                     }
                 }
-                else if (item.Piece < item.ItemTable.Piece && item.ItemTable.IsBox == ItemIsBox.Off)
+                else if (item.Piece < item.ItemTable.Piece && item.ItemTable.IsBox == YesOrNo.No)
                 {
                     unOwnedItems.Add(item.ItemTable);
                 }
@@ -240,12 +240,12 @@ public class ItemInventory
             Item item = GetItem(allItems[i].Id);
             if (item == null)
             {
-                if (allItems[i].IsBox == ItemIsBox.Off)
+                if (allItems[i].IsBox == YesOrNo.No)
                 {
                     return true;
                 }
             }
-            else if (item.Piece < item.ItemTable.Piece && item.ItemTable.IsBox == ItemIsBox.Off)
+            else if (item.Piece < item.ItemTable.Piece && item.ItemTable.IsBox == YesOrNo.No)
             {
                 return true;
             }
@@ -262,7 +262,7 @@ public class ItemInventory
         for (int i = 0; i < allItems.Count; i++)
         {
             Item item = GetItem(allItems[i].Id);
-            if (item == null && allItems[i].Quality == quality && allItems[i].IsBox == ItemIsBox.Off)
+            if (item == null && allItems[i].Quality == quality && allItems[i].IsBox == YesOrNo.No)
             {
                 items.Add(allItems[i]);
             }
@@ -279,7 +279,7 @@ public class ItemInventory
 
         for (int i = 0; i < m_Items.Count; i++)
         {
-            if (m_Items[i].Piece < m_Items[i].ItemTable.Piece && m_Items[i].ItemTable.Quality == quality && m_Items[i].ItemTable.IsBox == ItemIsBox.Off)
+            if (m_Items[i].Piece < m_Items[i].ItemTable.Piece && m_Items[i].ItemTable.Quality == quality && m_Items[i].ItemTable.IsBox == YesOrNo.No)
             {
                 items.Add(m_Items[i]);
             }
@@ -296,7 +296,7 @@ public class ItemInventory
         {
             for (int j = 0; j < qualties.Length; j++)
             {
-                if (m_Items[i].Piece < m_Items[i].ItemTable.Piece && m_Items[i].ItemTable.Quality == qualties[j] && m_Items[i].ItemTable.IsBox == ItemIsBox.Off)
+                if (m_Items[i].Piece < m_Items[i].ItemTable.Piece && m_Items[i].ItemTable.Quality == qualties[j] && m_Items[i].ItemTable.IsBox == YesOrNo.No)
                 {
                     items.Add(m_Items[i]);
                 }
@@ -312,7 +312,7 @@ public class ItemInventory
 
         for (int i = 0; i < m_Items.Count; i++)
         {
-            if (m_Items[i].Piece < m_Items[i].ItemTable.Piece && m_Items[i].ItemTable.IsBox == ItemIsBox.Off)
+            if (m_Items[i].Piece < m_Items[i].ItemTable.Piece && m_Items[i].ItemTable.IsBox == YesOrNo.No)
             {
                 items.Add(m_Items[i]);
             }

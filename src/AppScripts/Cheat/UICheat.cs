@@ -1,5 +1,5 @@
 using BackEnd;
-using Shop;
+using static Shop;
 using UnityEngine;
 
 public class UICheat : MonoBehaviour

@@ -269,7 +269,7 @@ public class BaseGameController : MonoBehaviour
 
         float inputSpin = 0;
         var spinType = AppManager.Instance.User.option.spinType;
-        if (spinType == Option.SpinType.Manual)
+        if (spinType == Option.SpinType.Touch)
         {
             if (Input.GetMouseButtonDown(0))
             {

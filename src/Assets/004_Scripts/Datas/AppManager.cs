@@ -8,6 +8,8 @@ using MonsterLove.StateMachine;
 
 public class AppManager : SingletonMonoBehaviour<AppManager>
 {
+    public static bool IsLive = false;
+
     [SerializeField] int m_Id = -1;
     [SerializeField] User m_User = null;
     StateMachine<State> m_Fsm = null;

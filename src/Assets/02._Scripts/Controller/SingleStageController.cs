@@ -185,7 +185,7 @@ public class SingleStageController : BaseGameController
 		m_UIPlay.SetFrame (m_CurFrame);
 
 		// 첫 레일은 튜토리얼.
-		if (TutorialManager.State.End == SingletonMonoBehaviour<TutorialManager>.Instance.GetState ()) {
+		if (TutorialManager.State.TutorialStart == SingletonMonoBehaviour<TutorialManager>.Instance.GetState ()) {
 			List<int> scoreList = m_MeScore.GetFrameScore (1);
 
 			if (scoreList != null && scoreList.Count == 0) {
@@ -296,7 +296,7 @@ public class SingleStageController : BaseGameController
 		if (scoreList != null && scoreList.Count >= 1) {
 			Option.SpinType type = SingletonMonoBehaviour<AppManager>.Instance.User.option.spinType;
 
-			if (type == Option.SpinType.Manual) {
+			if (type == Option.SpinType.Touch) {
 				if (TutorialManager.State.PlaySpinNoticeCheck == SingletonMonoBehaviour<TutorialManager>.Instance.GetState ()
 				    && spinElapsed >= 0f && spinElapsed <= 0.0025f) {
 					SingletonMonoBehaviour<TutorialManager>.Instance.ChangeState (TutorialManager.State.PlaySpinNotice);

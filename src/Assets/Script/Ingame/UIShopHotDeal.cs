@@ -59,7 +59,7 @@ public class UIShopHotDeal : MonoBehaviour
         {
             leftTime.text = hotDeal.GetLeftTimeEndTimeString();
         }
-        else if (hotDeal.GetState() == EventHotDeal.State.Close && m_IsClosing == false && gameObject.activeSelf == true)
+        else if (hotDeal.GetState() == EventHotDeal.State.Lock && m_IsClosing == false && gameObject.activeSelf == true)
         {
             StartCoroutine(CoClose());
             m_IsClosing = true;

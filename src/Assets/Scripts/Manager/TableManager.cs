@@ -142,7 +142,7 @@ public class TableManager : SingletonMonoBehaviour<TableManager>
         {
             if (m_Items[i].Quality == quality)
             {
-                if(m_Items[i].IsBox == 0)
+                if(m_Items[i].IsBox == YesOrNo.No)
                 {
                     if (
                     m_Items[i].Type == ItemType.Ball ||
@@ -169,7 +169,7 @@ public class TableManager : SingletonMonoBehaviour<TableManager>
             {
                 if (m_Items[i].Quality == qualties[j])
                 {
-                    if (m_Items[i].IsBox == 0)
+                    if (m_Items[i].IsBox == YesOrNo.No)
                     {
                         if (
                         m_Items[i].Type == ItemType.Ball ||

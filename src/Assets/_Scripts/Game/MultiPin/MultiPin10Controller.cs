@@ -161,7 +161,7 @@ public class MultiPin10Controller : BaseGameController
                 {
                     SingletonMonoBehaviour<UIViewManager>.Instance.RemoveAll();
                     SingletonMonoBehaviour<UIViewManager>.Instance.PushView(typeof(UILobby));
-                    if(m_MultiTable.multiType == eMultiType.BOARD)
+                    if(m_MultiTable.multiType == MultiType.Normal)
                         SingletonMonoBehaviour<UIViewManager>.Instance.PushView(typeof(UIMultiRooms));
                     else
                         SingletonMonoBehaviour<UIViewManager>.Instance.PushView(typeof(UIEventDayMulti));
@@ -173,7 +173,7 @@ public class MultiPin10Controller : BaseGameController
             {
                 SingletonMonoBehaviour<UIViewManager>.Instance.RemoveAll();
                 SingletonMonoBehaviour<UIViewManager>.Instance.PushView(typeof(UILobby));
-                if (m_MultiTable.multiType == eMultiType.BOARD)
+                if (m_MultiTable.multiType == MultiType.Normal)
                     SingletonMonoBehaviour<UIViewManager>.Instance.PushView(typeof(UIMultiRooms));
                 else
                     SingletonMonoBehaviour<UIViewManager>.Instance.PushView(typeof(UIEventDayMulti));

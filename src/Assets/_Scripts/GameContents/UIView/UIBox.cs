@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using BackEnd;
-using Shop;
+using static Shop;
 using DG.Tweening;
 
 public class UIBoxOpen : UIView

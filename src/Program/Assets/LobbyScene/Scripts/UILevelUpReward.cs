@@ -114,7 +114,7 @@ public class UILevelUpReward : UIView
             if (levelTable.RewardType1 == ItemType.Gold)
             {
                 float addValue = TableManager.Instance.GetCommon(CommonId.LevelUpRewardAd);
-                int rewardCount = levelTable.RewardCount1 * (int)addValue;
+                long rewardCount = levelTable.RewardCount1 * (int)addValue;
                 user.info.Gold += rewardCount;
                 AppManager.Instance.SaveLocalData();
                 UIViewManager.Instance.Top.ShowGoldMove(rewardCount, adsRewardTitle.transform.position);

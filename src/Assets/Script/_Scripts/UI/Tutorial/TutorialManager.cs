@@ -132,7 +132,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
     }
 
     // Tutorial Start
-    void TutoriStart_Enter()
+    void TutorialStart_Enter()
     {
         UtilAnalytics.TutorialBegin();
     }

@@ -1,0 +1,23 @@
+public enum CommonId
+{
+    CreateUserGold,
+    CreateStagePlayPoint,
+    StagePlayPointMax,
+    StagePlayPointRegenTime,
+    StagePlayPointType1Price,
+    StagePlayPointType1Count,
+    StagePlayPointType2Price,
+    StagePlayPointType2Count,
+    StagePlayResultAd,
+    LevelUpRewardAd,
+    ReviewShowLevel,
+    Pin100OpenTime,
+    HotDealOpenTime,
+    HotDealMaintainTime,
+    DaySaleOpenTime,
+    DaySaleDiceNormal,
+    DaySaleDiceRare,
+    DaySaleDiceEpic,
+    DaySaleDiceLegend,
+    RouletteOpenTime
+}

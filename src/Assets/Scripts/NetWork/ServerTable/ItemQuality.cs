@@ -1,0 +1,7 @@
+public enum ItemQuality
+{
+    Normal = 0,
+    Rare,
+    Epic,
+    Legend
+}

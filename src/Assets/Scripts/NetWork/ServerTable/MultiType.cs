@@ -1,0 +1,5 @@
+public enum MultiType
+{
+    Normal,
+    EventDay
+}

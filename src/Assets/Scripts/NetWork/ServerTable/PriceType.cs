@@ -1,0 +1,8 @@
+public enum PriceType
+{
+    Gold,
+    InApp,
+    AdsPurchase,
+    Free,
+    RealTime
+}

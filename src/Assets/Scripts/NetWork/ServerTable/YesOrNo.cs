@@ -1,0 +1,5 @@
+public enum YesOrNo
+{
+    No = 0,
+    Yes = 1
+}

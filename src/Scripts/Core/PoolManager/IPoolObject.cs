@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IPoolObject
+{
+    Transform PoolTransform { get; }
+
+    void Despawn();
+}

@@ -1,0 +1,8 @@
+public enum GameType
+{
+    SinglePin10,
+    Pin100,
+    Stage,
+    MultiPin10,
+    TwoPlayer = SinglePin10
+}

@@ -1,0 +1,5 @@
+public enum MapInfo
+{
+    Pin10,
+    Pin100
+}

@@ -1,0 +1,68 @@
+// Stand-in for UnityEngine.AnimationCurve and Keyframe (Unity engine): a curve of keys evaluated like Unity, by
+// cubic Hermite interpolation with the keys' tangents (Linear gives straight lines, a plain Keyframe(time,
+// value) flat tangents), clamped to the first and last key outside them; an empty curve, which
+// is what a serialized field holds when no inspector filled it, evaluates to 0.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public class AnimationCurve
+    {
+        Keyframe[] m_Keys;
+
+        public AnimationCurve() { m_Keys = new Keyframe[0]; }
+
+        public AnimationCurve(params Keyframe[] keys)
+        {
+            m_Keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
+            Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
+        }
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
+        }
+
+        public float Evaluate(float time)
+        {
+            int n = m_Keys.Length;
+            if (n == 0)
+                return 0f;
+            if (time <= m_Keys[0].time)
+                return m_Keys[0].value;
+            if (time >= m_Keys[n - 1].time)
+                return m_Keys[n - 1].value;
+            int i = 0;
+            while (time >= m_Keys[i + 1].time)
+                i++;
+            var a = m_Keys[i];
+            var b = m_Keys[i + 1];
+            float dt = b.time - a.time;
+            float t = (time - a.time) / dt;
+            float t2 = t * t;
+            float t3 = t2 * t;
+            return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * a.outTangent * dt
+                + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * b.inTangent * dt;
+        }
+    }
+
+    public struct Keyframe
+    {
+        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            this.time = time;
+            this.value = value;
+            this.inTangent = inTangent;
+            this.outTangent = outTangent;
+        }
+
+        public float time { get; set; }
+        public float value { get; set; }
+        public float inTangent { get; set; }
+        public float outTangent { get; set; }
+    }
+}

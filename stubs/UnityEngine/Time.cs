@@ -1,0 +1,40 @@
+// Stand-in for UnityEngine.Time (Unity engine): frame time advanced by EngineLoop.Step, scaled by timeScale.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float deltaTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float time { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
+        public static float realtimeSinceStartup { get { return unscaledTime; } }
+        public static int frameCount { get; private set; }
+        public static float timeScale { get; set; } = 1f;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedTime { get { return time; } }
+        public static float smoothDeltaTime { get { return deltaTime; } }
+        public static float maximumDeltaTime { get; set; } = 0.3333333f;
+
+        static float s_LevelLoadTime;
+
+        internal static void Advance(float dt)
+        {
+            frameCount++;
+            unscaledDeltaTime = dt;
+            unscaledTime += dt;
+            deltaTime = dt * timeScale;
+            time += deltaTime;
+        }
+
+        internal static void LevelLoaded() { s_LevelLoadTime = time; }
+
+        internal static void Reset()
+        {
+            deltaTime = unscaledDeltaTime = time = unscaledTime = s_LevelLoadTime = 0;
+            frameCount = 0;
+            timeScale = 1f;
+            fixedDeltaTime = 0.02f;
+        }
+    }
+}

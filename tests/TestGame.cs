@@ -1,0 +1,110 @@
+// Test helper: boots the game as the start does, in a fresh data folder, and reads what the player would see.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json;
+using Start;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Bowling.Tests
+{
+    public static class TestGame
+    {
+        public static GameHost Host { get; private set; }
+
+        public static User User { get { return AppManager.Instance.User; } }
+
+        /// <summary>A new, empty data folder (no saved user).</summary>
+        public static string NewDataFolder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "bowling-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable(UnityEngine.Application.DataPathVariable, folder);
+            return folder;
+        }
+
+        /// <summary>Starts the game on the saved user of the current data folder, as `dotnet run --project start`.</summary>
+        public static GameHost Boot()
+        {
+            Debug.Output = null;
+            typeof(InAppManager).GetField("m_StoreController", BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, null);
+            Host = new GameHost(TextWriter.Null);
+            Host.Boot();
+            return Host;
+        }
+
+        /// <summary>A saved user who finished the tutorial (so the start opens the lobby), then the start.</summary>
+        public static GameHost BootLobby(Action<User> prepare = null)
+        {
+            NewDataFolder();
+            SaveUser(user =>
+            {
+                user.tutorial.curState = TutorialManager.State.TutorialEnd;
+                prepare?.Invoke(user);
+            });
+            return Boot();
+        }
+
+        /// <summary>Writes a first user (User.CreateFirst over the tables) as the game saves it.</summary>
+        public static void SaveUser(Action<User> prepare)
+        {
+            LoadTables();
+            var user = new User();
+            user.CreateFirst();
+            user.stagePlay.playStage = -1;
+            prepare(user);
+            var path = UnityEngine.Application.persistentDataPath + "/zzzz_False.txt";
+            UtilFile.Write(path, UtilCryption.Encrypt(JsonConvert.SerializeObject(user)));
+        }
+
+        /// <summary>The tables alone, read by the game's TableManager.</summary>
+        public static TableManager LoadTables()
+        {
+            Debug.Output = null;
+            EngineLoop.Reset();
+            var tables = new GameObject("Tables").AddComponent<TableManager>();
+            tables.Init();
+            return tables;
+        }
+
+        public static void Press(string target, params string[] args)
+        {
+            Assert.True(Host.Press(target, args), "press " + target);
+        }
+
+        public static void Wait(float seconds)
+        {
+            EngineLoop.Run(seconds, GameHost.FrameTime);
+        }
+
+        public static bool WaitFor(Func<bool> condition, float seconds)
+        {
+            return EngineLoop.RunUntil(condition, seconds, GameHost.FrameTime);
+        }
+
+        public static UIView Front
+        {
+            get { return UIViewManager.Instance.GetFrontView(); }
+        }
+
+        public static T View<T>() where T : UIView
+        {
+            return (T)UIViewManager.Instance.Find(typeof(T));
+        }
+
+        public static string Screen
+        {
+            get { return Host.ScreenText(); }
+        }
+
+        /// <summary>No exception was thrown inside the game's frames.</summary>
+        public static void NoExceptions()
+        {
+            Assert.True(EngineLoop.Exceptions.Count == 0, string.Join("\n\n", EngineLoop.Exceptions.Select(e => e.ToString())));
+        }
+    }
+}
