@@ -91,7 +91,7 @@ namespace Start
 
         static float Number(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
 
-        /// <summary>What a button wired to that public handler does: call it on the active view of that type.</summary>
+        /// <summary>What a button wired to that handler does: call it on the active view of that type.</summary>
         public bool Press(string target, params string[] args)
         {
             int dot = target.LastIndexOf('.');
@@ -103,7 +103,7 @@ namespace Start
                 m_Out.WriteLine("no active " + typeName + " on the screen");
                 return false;
             }
-            var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+            var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
             if (method == null)
             {

@@ -37,13 +37,15 @@ namespace Bowling.Tests
             return Host;
         }
 
-        /// <summary>A saved user who finished the tutorial (so the start opens the lobby), then the start.</summary>
+        /// <summary>A saved user who finished the tutorial and took today's daily reward (so the start opens the
+        /// lobby alone), then the start.</summary>
         public static GameHost BootLobby(Action<User> prepare = null)
         {
             NewDataFolder();
             SaveUser(user =>
             {
                 user.tutorial.curState = TutorialManager.State.TutorialEnd;
+                user.eventDaily.ReceiveTime = DateTime.Now;
                 prepare?.Invoke(user);
             });
             return Boot();
@@ -85,6 +87,30 @@ namespace Bowling.Tests
         {
             return EngineLoop.RunUntil(condition, seconds, GameHost.FrameTime);
         }
+
+        /// <summary>The state of the game controller that is playing.</summary>
+        public static BaseGameController.State State(BaseGameController controller)
+        {
+            var fsm = typeof(BaseGameController).GetField("m_Fsm", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
+            return (BaseGameController.State)fsm.GetType().GetProperty("State").GetValue(fsm);
+        }
+
+        /// <summary>A throw: a swipe, then frames until the controller waits for the next throw or the game ends.</summary>
+        public static void Throw<T>(float x0, float y0, float x1, float y1) where T : BaseGameController
+        {
+            var controller = UnityEngine.Object.FindObjectOfType<T>();
+            Host.Swipe(x0, y0, x1, y1);
+            WaitFor(() => State(controller) != BaseGameController.State.Rolling && State(controller) != BaseGameController.State.CalcScore, 15);
+            WaitFor(() => !controller.gameObject.activeSelf || State(controller) == BaseGameController.State.UserInput
+                || State(controller) == BaseGameController.State.OpponetTurnWaiting, 15);
+        }
+
+        const float Middle = 360;
+
+        public static void Straight<T>() where T : BaseGameController { Throw<T>(Middle, 150, Middle, 700); }
+
+        /// <summary>A swipe that leaves upwards, then drags far to the side: the spin takes the ball off the lane.</summary>
+        public static void ToTheSide<T>() where T : BaseGameController { Throw<T>(Middle, 150, 700, 400); }
 
         public static UIView Front
         {

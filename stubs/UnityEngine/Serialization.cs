@@ -2,7 +2,9 @@
 // component is added, each serialized field (public, or [SerializeField]) that is still null gets what a plain
 // prefab would hold: a list or array an empty one; a [Serializable] class a new instance (filled the same way);
 // a Component or GameObject reference a new child GameObject carrying that type (cycles cut); a string "";
-// an asset (Sprite, Texture, Material, AudioClip...) a blank placeholder. Instantiate copies these fields.
+// an asset (Sprite, Texture, Material, AudioClip...) a blank placeholder. A part "xY" made this way goes inside
+// the "xRoot" made beside it, and the parts of a [Serializable] group inside its "Root", as these prefabs nest
+// them. Instantiate copies these fields.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -74,6 +76,7 @@ namespace UnityEngine
         {
             if (depth > 8)
                 return;
+            var made = new Dictionary<string, GameObject>();
             foreach (var f in InstanceFields(type, typeof(Component)))
             {
                 if (f.IsStatic || f.IsLiteral || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false))
@@ -85,6 +88,27 @@ namespace UnityEngine
                 var value = DefaultValue(f.FieldType, f.Name, owner, depth);
                 if (value != null)
                     f.SetValue(target, value);
+                var made1 = value as GameObject ?? (value as Component)?.gameObject;
+                if (made1 != null)
+                    made[f.Name] = made1;
+            }
+            // these prefabs keep a part inside its root: "x" inside "xRoot", and a group's parts inside its "Root"
+            made.TryGetValue("Root", out var groupRoot);
+            if (groupRoot == null)
+                made.TryGetValue("root", out groupRoot);
+            foreach (var pair in made)
+            {
+                GameObject root = null;
+                foreach (var other in made)
+                {
+                    string part = other.Key.EndsWith("Root") ? other.Key.Substring(0, other.Key.Length - 4) : null;
+                    if (part != null && part.Length > 0 && other.Key != pair.Key && pair.Key.StartsWith(part))
+                        root = other.Value;
+                }
+                if (root == null && !(target is Component) && groupRoot != pair.Value)
+                    root = groupRoot;
+                if (root != null)
+                    pair.Value.transform.SetParent(root.transform, false);
             }
         }
 
