@@ -204,6 +204,9 @@ namespace Start
                 if (manager.Common != null && manager.Common.gameObject.activeInHierarchy)
                     AppendTexts(sb, "Notice", manager.Common.gameObject);
             }
+            var tutorial = UnityEngine.Object.FindObjectOfType<TutorialManager>();
+            if (tutorial != null)
+                AppendTexts(sb, "Tutorial", tutorial.gameObject);
             return sb.ToString();
         }
 
@@ -215,7 +218,7 @@ namespace Start
         static void AppendTexts(StringBuilder sb, string title, GameObject root)
         {
             var texts = root.GetComponentsInChildren<Text>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text)).ToList();
-            if (texts.Count == 0 && title == "Notice")
+            if (texts.Count == 0 && (title == "Notice" || title == "Tutorial"))
                 return;
             sb.AppendLine("[" + title + "]");
             foreach (var text in texts)

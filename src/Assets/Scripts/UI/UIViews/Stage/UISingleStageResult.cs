@@ -366,7 +366,7 @@ public class UISingleStageResult : UIView
         // --------------------------------------------
         user.info.Gold += maxRewardGold;
         user.info.Exp += maxRewardExp;
-        user.stagePlay.AddStar(m_StageTable.id, getStar);
+        user.stagePlay.AddStar(m_StageTable.id, Mathf.Max(getStar - curStar, 0));
         // --------------------------------------------
 
         if(meScore.TotalScore >= tmpGoalList[0])                     // 성공.
