@@ -104,6 +104,8 @@ namespace Start
                     Texts(v.toastTop, "Message"); // UIMultiPlay.cs:144
                     Texts(v.toastWarningOpponetTurn, "Message"); // UIMultiPlay.cs:158
                     Scenes.FillList(v.emoticon, "deckItems", 8); // UIMultiEmoticon.cs:36-46 deckItems[i] per emoticon
+                    v.emoticon.me.root.SetActive(false); // UIMultiEmoticon.cs:98-137 shows them when one is sent
+                    v.emoticon.opponet.root.SetActive(false);
                     break;
                 case UIMultiStart v: // UIMultiStart.cs:94-104 shows the title whose multiId is the room's
                     var titles = Scenes.FillList(v, "titles", 4);

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Vector3 (Unity engine): 3D vector value type (left-handed, Y up) with Unity's helpers, operators and approximate ==.
 using System;
+using System.Runtime.Serialization;
 using System.Globalization;
 
 namespace UnityEngine
@@ -54,9 +55,10 @@ namespace UnityEngine
         public static Vector3 positiveInfinity { get { return new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity); } }
         public static Vector3 negativeInfinity { get { return new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity); } }
 
-        public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
-        public float sqrMagnitude { get { return x * x + y * y + z * z; } }
-        public Vector3 normalized { get { return Normalize(this); } }
+        // computed, so not written when the game serializes a Vector3 to JSON (x, y, z are)
+        [IgnoreDataMember] public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
+        [IgnoreDataMember] public float sqrMagnitude { get { return x * x + y * y + z * z; } }
+        [IgnoreDataMember] public Vector3 normalized { get { return Normalize(this); } }
 
         public static float Magnitude(Vector3 vector) { return vector.magnitude; }
         public static float SqrMagnitude(Vector3 vector) { return vector.sqrMagnitude; }
