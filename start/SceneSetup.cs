@@ -1,7 +1,7 @@
 // What the Lobby scene's views hold beyond a plain prefab: the lists their code indexes and the named children
 // their code looks up (UtilFind, Transform.Find), as the scene and its prefabs would give them. Counts follow the
 // tables (Resources/Table): 10 stages, 7 daily rewards, 8 emoticons, 5 ranking rewards, Multi ids 1, 2, 3, 100,
-// 4 boxes, 4 gold products, 4 item qualities, 4 package items.
+// 5 boxes, 4 gold products, 4 item qualities, 4 package items.
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,6 +18,7 @@ namespace Start
                 case UIProfile v: // UIProfile.cs:114-131 EquipSlots[i] per item slot (4 types); :170-171 record "Desc", "Value"
                     Scenes.FillList(v, "EquipSlots", 4);
                     Texts(v.RecordItemPrefab, "Desc", "Value");
+                    v.RecordItemPrefab.SetActive(false);
                     break;
                 case UIOption v: // UIOption.cs:53-60 turns one spin toggle on; the other goes off through their group
                     Group(v.gameObject, v.spinTouch, v.spinGyro);
@@ -31,6 +32,7 @@ namespace Start
                         Texts(row, "Ranking", "Level", "Name", "Score", "Date");
                         Images(row, "UserImage", "Flag");
                     }
+                    Get<GameObject>(v, "m_AllItemPrefab").SetActive(false); // a template the pool copies
                     Scenes.FillList(v, "m_Rewards", 5);
                     // the scene's one controller (AppManager's), not a copy of its own
                     Scenes.Set(v, "eventDayMultiRankingController",
@@ -55,7 +57,7 @@ namespace Start
                 case UIShop v: // UIShop.cs:61-85, 203-265 boxes[i]/goldItems[i] per shop box and gold product;
                     // UIEventDaySale.cs:62-72 saleItems[i] per day-sale slot (4); hot deal and day sale start hidden,
                     // UIShop.cs:160, 269-271 show them when their events are on
-                    Scenes.FillList(v, "boxes", 4);
+                    Scenes.FillList(v, "boxes", 5);
                     Scenes.FillList(v, "goldItems", 4);
                     Scenes.FillList(v.daySale, "saleItems", 4);
                     v.daySale.gameObject.SetActive(false);
@@ -76,6 +78,7 @@ namespace Start
                 case UIBoxOpen v: // UIBox.cs:389 result items carry UIBoxOpenResultItem; quality lists indexed by quality
                     foreach (var list in new[] { "qualityBacks", "qualityFronts", "qualityTexts" })
                         Scenes.FillList(v.showItem, list, 4); // UIBoxOpenShowItem.cs:26-28 qualityFronts[i] for each back
+                    v.resultPrefab.SetActive(false); // a template the pool copies
                     var result = v.resultPrefab.AddComponent<UIBoxOpenResultItem>();
                     Scenes.FillList(result, "qualityBacks", 4);
                     Scenes.FillList(result, "qualityTexts", 4);
@@ -153,6 +156,7 @@ namespace Start
 
         static void Frame(GameObject frame, int details)
         {
+            frame.SetActive(false); // a template the score bar copies
             Scenes.Child(frame, "PlayNotice");
             Texts(frame, "FrameNum", "TotalScore");
             for (int i = 1; i <= details; i++)
@@ -162,6 +166,7 @@ namespace Start
         /// <summary>An inventory card as the pool copies it.</summary>
         static void ItemPrefab(GameObject prefab)
         {
+            prefab.SetActive(false); // a template the pool copies
             prefab.AddComponent<UIEquipItem>();
             prefab.AddComponent<Button>();
         }

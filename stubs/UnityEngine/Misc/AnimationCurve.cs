@@ -19,6 +19,12 @@ namespace UnityEngine
             Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
         }
 
+        public Keyframe[] keys
+        {
+            get { return (Keyframe[])m_Keys.Clone(); }
+            set { m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
+        }
+
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);

@@ -231,6 +231,7 @@ public class UILobby : UIView
 
     public void OnRulletClick()
     {
+        UIViewManager.Instance.PushView(typeof(UILobbyRoulette));
     }
 
     public void OnEventDailyClick()
