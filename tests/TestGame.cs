@@ -18,10 +18,14 @@ namespace Bowling.Tests
 
         public static User User { get { return AppManager.Instance.User; } }
 
-        /// <summary>A new, empty data folder (no saved user).</summary>
+        static string s_Folder;
+
+        /// <summary>A new, empty data folder (no saved user); the previous one goes.</summary>
         public static string NewDataFolder()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "bowling-tests", Guid.NewGuid().ToString("N"));
+            if (s_Folder != null && Directory.Exists(s_Folder))
+                Directory.Delete(s_Folder, true);
+            var folder = s_Folder = Path.Combine(Path.GetTempPath(), "bowling-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable(UnityEngine.Application.DataPathVariable, folder);
             return folder;

@@ -8,8 +8,7 @@ namespace Firebase
 {
     public enum DependencyStatus
     {
-        Available,
-        UnavailableOther
+        Available
     }
 
     public sealed class AppOptions

@@ -104,8 +104,6 @@ namespace Firebase.Database
         public DatabaseReference Reference { get; }
         public string Key { get { return Reference.Key; } }
         public object Value { get { return DatabaseTree.Output(m_Node); } }
-        public bool Exists { get { return m_Node != null; } }
-        public long ChildrenCount { get { return m_Node is Dictionary<string, object> dict ? dict.Count : 0; } }
 
         public IEnumerable<DataSnapshot> Children
         {

@@ -15,7 +15,6 @@ namespace GoogleMobileAds.Api
         public RewardedAd(string adUnitId) { m_AdUnitId = adUnitId; }
 
         public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<Reward> OnUserEarnedReward;
         public event EventHandler<EventArgs> OnAdClosed;
@@ -74,12 +73,6 @@ namespace GoogleMobileAds.Api
             m_Loaded = false;
             Debug.Log("GoogleMobileAds: interstitial ad " + m_AdUnitId + " shown");
             OnAdClosed?.Invoke(this, EventArgs.Empty);
-        }
-
-        public void Destroy()
-        {
-            m_Destroyed = true;
-            m_Loaded = false;
         }
     }
 }

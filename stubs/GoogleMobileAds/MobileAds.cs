@@ -44,7 +44,6 @@ namespace GoogleMobileAds.Api
             m_Message = message;
         }
 
-        public int GetCode() { return m_Code; }
         public string GetMessage() { return m_Message; }
         public override string ToString() { return "Code: " + m_Code + ", Message: " + m_Message; }
     }

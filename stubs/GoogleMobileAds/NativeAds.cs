@@ -49,16 +49,6 @@ namespace GoogleMobileAds.Api
         readonly Texture2D m_Icon;
         readonly Texture2D m_AdChoicesLogo;
 
-        internal NativeAd(string headline, string advertiser, string callToAction, double starRating, Texture2D icon, Texture2D adChoicesLogo)
-        {
-            m_Headline = headline;
-            m_Advertiser = advertiser;
-            m_CallToAction = callToAction;
-            m_StarRating = starRating;
-            m_Icon = icon;
-            m_AdChoicesLogo = adChoicesLogo;
-        }
-
         public string GetHeadlineText() { return m_Headline; }
         public string GetAdvertiserText() { return m_Advertiser; }
         public string GetCallToActionText() { return m_CallToAction; }

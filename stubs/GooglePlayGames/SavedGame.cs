@@ -11,7 +11,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
     public enum SavedGameRequestStatus
     {
         Success = 1,
-        TimeoutError = -1,
         InternalError = -2,
         AuthenticationError = -3,
         BadInputError = -4
@@ -19,18 +18,12 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
     public enum DataSource
     {
-        ReadCacheOrNetwork,
-        ReadNetworkOnly
+        ReadNetworkOnly = 1
     }
 
     public enum ConflictResolutionStrategy
     {
-        UseLongestPlaytime,
-        UseOriginal,
-        UseUnmerged,
-        UseManual,
-        UseLastKnownGood,
-        UseMostRecentlySaved
+        UseLongestPlaytime
     }
 
     public interface ISavedGameMetadata

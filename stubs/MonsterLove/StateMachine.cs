@@ -37,7 +37,6 @@ namespace MonsterLove.StateMachine
         readonly StateMachineRunner m_Engine;
         readonly MonoBehaviour m_Component;
         readonly Dictionary<T, StateMapping> m_Lookup = new Dictionary<T, StateMapping>();
-        StateMapping m_Last;
         StateMapping m_Current = new StateMapping(null);
         StateMapping m_Destination;
         bool m_InTransition;
@@ -108,8 +107,6 @@ namespace MonsterLove.StateMachine
 
         public T State { get { return (T)m_Current.state; } }
 
-        public T LastState { get { return m_Last == null || m_Last.state == null ? default(T) : (T)m_Last.state; } }
-
         MonoBehaviour IStateMachine.Component { get { return m_Component; } }
         StateMapping IStateMachine.CurrentStateMap { get { return m_Current; } }
         bool IStateMachine.IsInTransition { get { return m_InTransition; } }
@@ -164,7 +161,6 @@ namespace MonsterLove.StateMachine
             {
                 m_Current.Exit?.Invoke();
                 m_Current.Finally?.Invoke();
-                m_Last = m_Current;
                 m_Current = next;
                 m_Current.Enter?.Invoke();
                 m_InTransition = false;
@@ -187,7 +183,6 @@ namespace MonsterLove.StateMachine
             }
             m_Current.Finally?.Invoke();
 
-            m_Last = m_Current;
             m_Current = m_Destination;
 
             if (m_Current.EnterRoutine != null)

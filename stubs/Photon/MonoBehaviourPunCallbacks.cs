@@ -1,7 +1,6 @@
 // Stand-in for Photon.Pun.MonoBehaviourPunCallbacks and PhotonView (Photon PUN 2): the callbacks base class
 // registers itself with PhotonNetwork while enabled, as PUN does; a PhotonView knows the actor that
 // instantiated it, and IsMine holds for the local player's objects (and scene objects on the master client).
-using System.Collections.Generic;
 using ExitGames.Client.Photon;
 using Photon.Realtime;
 using UnityEngine;
@@ -23,9 +22,6 @@ namespace Photon.Pun
         public virtual void OnConnected() { }
         public virtual void OnConnectedToMaster() { }
         public virtual void OnDisconnected(DisconnectCause cause) { }
-        public virtual void OnRegionListReceived(RegionHandler regionHandler) { }
-        public virtual void OnCustomAuthenticationResponse(Dictionary<string, object> data) { }
-        public virtual void OnCustomAuthenticationFailed(string debugMessage) { }
         public virtual void OnJoinedRoom() { }
         public virtual void OnJoinRandomFailed(short returnCode, string message) { }
         public virtual void OnPlayerEnteredRoom(Player newPlayer) { }

@@ -86,8 +86,7 @@ namespace Photon.Realtime
 
     public enum DisconnectCause
     {
-        None,
-        DisconnectByClientLogic
+        DisconnectByClientLogic = 1
     }
 
     public class RegionHandler
@@ -99,9 +98,6 @@ namespace Photon.Realtime
         void OnConnected();
         void OnConnectedToMaster();
         void OnDisconnected(DisconnectCause cause);
-        void OnRegionListReceived(RegionHandler regionHandler);
-        void OnCustomAuthenticationResponse(Dictionary<string, object> data);
-        void OnCustomAuthenticationFailed(string debugMessage);
     }
 
     public interface IOnEventCallback

@@ -6,6 +6,5 @@ namespace UnityEngine.EventSystems
 
     public interface IPointerClickHandler : IEventSystemHandler
     {
-        void OnPointerClick(PointerEventData eventData);
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.EventSystems.EventSystem (Unity UI): no pointer raycasts are made here. `current` is
 // the first enabled EventSystem of an active object, or one made on first use (as a scene would hold one).
 // IsPointerOverGameObject is false: the start presses buttons by calling their handlers, and swipes are made on
-// the 3D lane. The selected object is plain data (null unless SetSelectedGameObject set it).
+// the 3D lane. No object is ever selected (the selected object is null).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -29,8 +29,6 @@ namespace UnityEngine.EventSystems
         }
 
         public GameObject currentSelectedGameObject { get { return m_Selected; } }
-
-        public void SetSelectedGameObject(GameObject selected) { m_Selected = selected; }
 
         public bool IsPointerOverGameObject() { return false; }
 

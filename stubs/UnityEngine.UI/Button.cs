@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.UI.Button (Unity UI): onClick holds the listeners. A press is onClick.Invoke(), or
-// OnPointerClick, which, as in Unity, only invokes onClick when the button is active, enabled and interactable.
+// Stand-in for UnityEngine.UI.Button (Unity UI): onClick holds the listeners. A press is onClick.Invoke().
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -14,14 +13,5 @@ namespace UnityEngine.UI
         ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left)
-                return;
-            if (!IsActive() || !IsInteractable())
-                return;
-            m_OnClick.Invoke();
-        }
     }
 }

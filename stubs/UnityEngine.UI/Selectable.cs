@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.UI.Selectable (Unity UI): the base of Button and Toggle; it holds `interactable`,
-// which decides whether a press reaches the element.
+// Stand-in for UnityEngine.UI.Selectable (Unity UI): the base of Button and Toggle; it holds `interactable`.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -9,7 +8,5 @@ namespace UnityEngine.UI
         bool m_Interactable = true;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-
-        public virtual bool IsInteractable() { return m_Interactable; }
     }
 }

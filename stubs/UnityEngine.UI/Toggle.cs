@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.UI.Toggle (Unity UI): setting isOn to a new value raises onValueChanged. In an
 // active ToggleGroup, turning one on turns the others off (each raising its own event), and with allowSwitchOff
-// false the last one on cannot be turned off (Unity still raises onValueChanged(true) then). A click
-// (OnPointerClick) flips isOn when the toggle is active, enabled and interactable.
+// false the last one on cannot be turned off (Unity still raises onValueChanged(true) then).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -59,15 +58,6 @@ namespace UnityEngine.UI
                 }
             }
             m_OnValueChanged.Invoke(m_IsOn);
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left)
-                return;
-            if (!IsActive() || !IsInteractable())
-                return;
-            isOn = !isOn;
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's asset types (Unity engine): Texture, Texture2D, Sprite, Material, Shader, AudioClip,
-// Font, Mesh. Nothing is drawn or played: they are blank placeholders that keep a name and their settings.
+// Stand-in for Unity's asset types (Unity engine): Texture, Texture2D, Sprite, Material, AudioClip.
+// Nothing is drawn or played: they are blank placeholders that keep a name and their settings.
 namespace UnityEngine
 {
     public class Texture : Object
@@ -13,10 +13,6 @@ namespace UnityEngine
         public Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
 
-        public static Texture2D whiteTexture { get { return new Texture2D(4, 4) { name = "white" }; } }
-
-        public void SetPixel(int x, int y, Color color) { }
-        public void Apply() { }
         public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
     }
 
@@ -36,36 +32,16 @@ namespace UnityEngine
         {
             return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture == null ? "" : texture.name };
         }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return Create(texture, rect, pivot); }
-    }
-
-    public class Shader : Object
-    {
-        public static Shader Find(string name) { return new Shader { name = name }; }
     }
 
     public class Material : Object
     {
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; shader = source.shader; }
-
-        public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
-
-        public void SetFloat(string name, float value) { }
-        public void SetColor(string name, Color value) { }
-        public void SetTexture(string name, Texture value) { }
     }
 
     public class AudioClip : Object
     {
         public float length { get; set; } = 1f;
     }
-
-    public class Font : Object { }
-
-    public class Mesh : Object { }
 }

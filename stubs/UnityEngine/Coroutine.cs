@@ -1,5 +1,5 @@
 // Stand-in for Unity's coroutine types (Unity engine): Coroutine, WaitForSeconds on scaled time,
-// WaitForSecondsRealtime, WaitUntil, WaitWhile, WaitForEndOfFrame, WaitForFixedUpdate, AsyncOperation.
+// WaitForSecondsRealtime, WaitUntil, WaitForEndOfFrame, WaitForFixedUpdate, AsyncOperation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -48,7 +48,6 @@ namespace UnityEngine
     {
         float m_End = -1;
         public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
 
         public override bool keepWaiting
         {
@@ -68,19 +67,9 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !m_Predicate(); } }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
 
         internal void Complete()

@@ -325,16 +325,6 @@ namespace UnityEngine
             s_Invokes.Add(new InvokeEntry { Target = target, Method = method, Time = Time.time + time, Repeat = repeat });
         }
 
-        internal static void CancelInvoke(MonoBehaviour target, string method)
-        {
-            s_Invokes.RemoveAll(x => ReferenceEquals(x.Target, target) && (method == null || x.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return s_Invokes.Exists(x => ReferenceEquals(x.Target, target) && (method == null || x.Method == method));
-        }
-
         static void RunInvokes()
         {
             foreach (var entry in s_Invokes.ToArray())

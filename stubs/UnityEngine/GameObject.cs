@@ -1,12 +1,12 @@
 // Stand-in for UnityEngine.GameObject (Unity engine): components, SetActive with Awake/OnEnable/OnDisable,
-// activeSelf/activeInHierarchy, tag, layer, Find, FindWithTag and CreatePrimitive.
+// activeSelf/activeInHierarchy, tag, layer, FindWithTag and CreatePrimitive.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube }
 
     public sealed class GameObject : Object
     {
@@ -38,8 +38,6 @@ namespace UnityEngine
         public Transform transform { get { return m_Transform; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_ActiveSelf; } }
-        public bool isStatic { get; set; }
-        public Scene scene { get { return new Scene(transform.root.gameObject.m_Scene); } }
 
         public bool activeInHierarchy
         {
@@ -60,8 +58,6 @@ namespace UnityEngine
             m_ActiveSelf = value;
             EngineLoop.ApplyActivation(this, before);
         }
-
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
@@ -108,16 +104,6 @@ namespace UnityEngine
             return c == null ? default(T) : (T)(object)c;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (var c in m_Components)
-            {
-                if (IsAlive(c) && c.GetType().Name == type)
-                    return c;
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -129,38 +115,10 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in m_Components)
-            {
-                if (IsAlive(c) && type.IsInstanceOfType(c))
-                    list.Add(c);
-            }
-            return list.ToArray();
-        }
-
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             var all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default(T);
-        }
-
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            foreach (var go in EngineLoop.Subtree(this))
-            {
-                if (!includeInactive && !go.activeInHierarchy)
-                    continue;
-                var c = go.GetComponent(type);
-                if (c != null)
-                    return c;
-            }
-            return null;
         }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -198,49 +156,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var c in m_Components.ToArray())
-            {
-                if (c is MonoBehaviour mb && IsAlive(mb))
-                    EngineLoop.CallMessage(mb, methodName, value);
-            }
-        }
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var go in EngineLoop.Subtree(this))
-            {
-                if (go.activeInHierarchy)
-                    go.SendMessage(methodName, value, options);
-            }
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (var go in EngineLoop.AllObjects())
-            {
-                if (go.activeInHierarchy && (go.name == name || PathMatches(go, name)))
-                    return go;
-            }
-            return null;
-        }
-
-        static bool PathMatches(GameObject go, string path)
-        {
-            if (!path.Contains("/"))
-                return false;
-            var parts = path.Trim('/').Split('/');
-            var t = go.transform;
-            for (int i = parts.Length - 1; i >= 0; i--)
-            {
-                if (t == null || t.name != parts[i])
-                    return false;
-                t = t.parent;
-            }
-            return !path.StartsWith("/") || t == null;
-        }
-
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 
         public static GameObject FindGameObjectWithTag(string tag)
@@ -251,17 +166,6 @@ namespace UnityEngine
                     return go;
             }
             return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in EngineLoop.AllObjects())
-            {
-                if (go.activeInHierarchy && go.tag == tag)
-                    list.Add(go);
-            }
-            return list.ToArray();
         }
 
         public static GameObject CreatePrimitive(PrimitiveType type)
@@ -278,6 +182,4 @@ namespace UnityEngine
             return go;
         }
     }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }

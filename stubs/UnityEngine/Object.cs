@@ -24,8 +24,6 @@ namespace UnityEngine
 
         internal static bool IsAlive(Object o) { return (object)o != null && !o.m_Destroyed; }
 
-        public static implicit operator bool(Object o) { return IsAlive(o); }
-
         public static bool operator ==(Object a, Object b)
         {
             bool aAlive = IsAlive(a), bAlive = IsAlive(b);
@@ -40,9 +38,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false, null, null); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Instantiate(original, parent, worldPositionStays, null, null); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Instantiate(original, null, false, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false, position, rotation); }
-        public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, false, null, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.Instantiate(original, parent, false, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, null, false, position, rotation); }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
@@ -57,8 +52,6 @@ namespace UnityEngine
             if (IsAlive(obj))
                 EngineLoop.DestroyNow(obj);
         }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -101,5 +94,5 @@ namespace UnityEngine
     }
 
     [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { HideInHierarchy = 1, HideAndDontSave = 61 }
 }

@@ -19,27 +19,5 @@ namespace UnityEngine
         {
             return minInclusive + (float)s_Random.NextDouble() * (maxInclusive - minInclusive);
         }
-
-        public static float value { get { return (float)s_Random.NextDouble(); } }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                var v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                return v.sqrMagnitude > 1 ? v.normalized * value : v;
-            }
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                var v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-                return v.sqrMagnitude > 1 ? v.normalized * value : v;
-            }
-        }
-
-        public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
     }
 }

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
@@ -15,19 +15,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name) { m_Name = name; }
 
         public string name { get { return m_Name; } }
-        public int buildIndex { get { return SceneManager.BuildIndex(m_Name); } }
-        public bool isLoaded { get { return m_Name != null; } }
         public bool IsValid() { return m_Name != null; }
-        public GameObject[] GetRootGameObjects()
-        {
-            var list = new List<GameObject>();
-            foreach (var go in EngineLoop.Roots())
-            {
-                if (go.m_Scene == m_Name)
-                    list.Add(go);
-            }
-            return list.ToArray();
-        }
     }
 
     public static class SceneManager
@@ -67,13 +55,9 @@ namespace UnityEngine.SceneManagement
             };
         }
 
-        internal static int BuildIndex(string name) { return BuildScenes.IndexOf(name); }
-
-        public static int sceneCount { get { return 1; } }
         public static Scene GetActiveScene() { return new Scene(ActiveSceneName); }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(BuildScenes[sceneBuildIndex], LoadSceneMode.Single); }
 
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
@@ -81,7 +65,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(BuildScenes[sceneBuildIndex], LoadSceneMode.Single); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
@@ -119,7 +102,6 @@ namespace UnityEngine.SceneManagement
                 if (old.IsValid() && old.name != "")
                     sceneUnloaded?.Invoke(old);
                 ActiveSceneName = pending.Name;
-                Time.LevelLoaded();
             }
             if (Builders.TryGetValue(pending.Name, out var build))
                 build();

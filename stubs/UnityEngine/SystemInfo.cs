@@ -15,10 +15,5 @@ namespace UnityEngine
                 return Convert.ToHexString(bytes).ToLowerInvariant();
             }
         }
-
-        public static string deviceModel { get { return "Stand-in device"; } }
-        public static string deviceName { get { return Environment.MachineName; } }
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static int systemMemorySize { get { return 4096; } }
     }
 }

@@ -7,16 +7,9 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return time; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-
-        static float s_LevelLoadTime;
 
         internal static void Advance(float dt)
         {
@@ -27,11 +20,9 @@ namespace UnityEngine
             time += deltaTime;
         }
 
-        internal static void LevelLoaded() { s_LevelLoadTime = time; }
-
         internal static void Reset()
         {
-            deltaTime = unscaledDeltaTime = time = unscaledTime = s_LevelLoadTime = 0;
+            deltaTime = unscaledDeltaTime = time = unscaledTime = 0;
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;

@@ -29,18 +29,12 @@ namespace UnityEngine
         }
 
         public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.center - bounds.extents);
-            Encapsulate(bounds.center + bounds.extents);
-        }
 
         public void Expand(float amount)
         {
             amount *= 0.5f;
             extents += new Vector3(amount, amount, amount);
         }
-        public void Expand(Vector3 amount) { extents += amount * 0.5f; }
 
         // Points on the surface count as inside.
         public bool Contains(Vector3 point)
@@ -68,12 +62,6 @@ namespace UnityEngine
 
         public float SqrDistance(Vector3 point) { return (ClosestPoint(point) - point).sqrMagnitude; }
 
-        public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            return IntersectRay(ray, out distance);
-        }
-
         // Slab test. A ray starting inside reports distance 0 (as Unity does).
         public bool IntersectRay(Ray ray, out float distance)
         {
@@ -100,15 +88,11 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
-        public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
-
         public override bool Equals(object other) { return other is Bounds && Equals((Bounds)other); }
         public bool Equals(Bounds other) { return center.Equals(other.center) && extents.Equals(other.extents); }
         public override int GetHashCode() { return center.GetHashCode() ^ (extents.GetHashCode() << 2); }
 
         public override string ToString() { return ToString(null, null); }
-        public string ToString(string format) { return ToString(format, null); }
         public string ToString(string format, IFormatProvider formatProvider)
         {
             if (string.IsNullOrEmpty(format)) format = "F2";

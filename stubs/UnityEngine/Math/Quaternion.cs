@@ -7,40 +7,12 @@ namespace UnityEngine
     [Serializable]
     public struct Quaternion : IEquatable<Quaternion>, IFormattable
     {
-        public const float kEpsilon = 0.000001f;
-
         public float x;
         public float y;
         public float z;
         public float w;
 
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    case 3: return w;
-                    default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    case 3: w = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-        }
 
         public void Set(float newX, float newY, float newZ, float newW) { x = newX; y = newY; z = newZ; w = newW; }
 
@@ -71,19 +43,7 @@ namespace UnityEngine
             return res;
         }
 
-        // Unity: rotations are equal when their dot product is (almost) 1.
-        public static bool operator ==(Quaternion lhs, Quaternion rhs) { return IsEqualUsingDot(Dot(lhs, rhs)); }
-        public static bool operator !=(Quaternion lhs, Quaternion rhs) { return !(lhs == rhs); }
-        private static bool IsEqualUsingDot(float dot) { return dot > 1.0f - kEpsilon; }
-
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-
-        // Degrees, 0..180.
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Math.Min(Math.Abs(Dot(a, b)), 1.0f);
-            return IsEqualUsingDot(dot) ? 0.0f : (float)Math.Acos(dot) * 2.0f * Mathf.Rad2Deg;
-        }
 
         public static Quaternion Inverse(Quaternion rotation)
         {
@@ -99,8 +59,6 @@ namespace UnityEngine
             if (mag < Mathf.Epsilon) return identity;
             return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
         }
-        public void Normalize() { this = Normalize(this); }
-        public Quaternion normalized { get { return Normalize(this); } }
 
         // ---- construction ----
 
@@ -111,16 +69,6 @@ namespace UnityEngine
             double half = angle * Mathf.Deg2Rad * 0.5;
             double s = Math.Sin(half) / mag;
             return new Quaternion((float)(axis.x * s), (float)(axis.y * s), (float)(axis.z * s), (float)Math.Cos(half));
-        }
-
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Normalize(this);
-            double w = Math.Max(-1.0, Math.Min(1.0, q.w));
-            angle = (float)(2.0 * Math.Acos(w) * Mathf.Rad2Deg);
-            double s = Math.Sqrt(1.0 - w * w);
-            if (s < 0.000001) axis = Vector3.right;
-            else axis = new Vector3((float)(q.x / s), (float)(q.y / s), (float)(q.z / s));
         }
 
         public static Quaternion Euler(float x, float y, float z) { return FromEulerDegrees(x, y, z); }
@@ -210,79 +158,6 @@ namespace UnityEngine
             return euler;
         }
 
-        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
-        {
-            double fx = forward.x, fy = forward.y, fz = forward.z;
-            double fmag = Math.Sqrt(fx * fx + fy * fy + fz * fz);
-            if (fmag < Vector3.kEpsilon) return identity; // Unity logs "Look rotation viewing vector is zero".
-            fx /= fmag; fy /= fmag; fz /= fmag;
-
-            // x = normalize(cross(up, z))
-            double ux = upwards.x, uy = upwards.y, uz = upwards.z;
-            double xx = uy * fz - uz * fy, xy = uz * fx - ux * fz, xz = ux * fy - uy * fx;
-            double xmag = Math.Sqrt(xx * xx + xy * xy + xz * xz);
-            if (xmag < Vector3.kEpsilon)
-            {
-                // Up is parallel to forward: Unity turns forward onto the view vector by the shortest arc.
-                return FromToRotation(Vector3.forward, new Vector3((float)fx, (float)fy, (float)fz));
-            }
-            xx /= xmag; xy /= xmag; xz /= xmag;
-            // y = cross(z, x)
-            double yx = fy * xz - fz * xy, yy = fz * xx - fx * xz, yz = fx * xy - fy * xx;
-
-            // Basis vectors are the columns of the rotation matrix.
-            return FromMatrix(xx, yx, fx,
-                              xy, yy, fy,
-                              xz, yz, fz);
-        }
-
-        public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
-        public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
-
-        private static Quaternion FromMatrix(double m00, double m01, double m02,
-                                             double m10, double m11, double m12,
-                                             double m20, double m21, double m22)
-        {
-            double trace = m00 + m11 + m22;
-            double qx, qy, qz, qw;
-            if (trace > 0)
-            {
-                double s = Math.Sqrt(trace + 1.0) * 2; // 4w
-                qw = 0.25 * s;
-                qx = (m21 - m12) / s;
-                qy = (m02 - m20) / s;
-                qz = (m10 - m01) / s;
-            }
-            else if (m00 > m11 && m00 > m22)
-            {
-                double s = Math.Sqrt(1.0 + m00 - m11 - m22) * 2; // 4x
-                qw = (m21 - m12) / s;
-                qx = 0.25 * s;
-                qy = (m01 + m10) / s;
-                qz = (m02 + m20) / s;
-            }
-            else if (m11 > m22)
-            {
-                double s = Math.Sqrt(1.0 + m11 - m00 - m22) * 2; // 4y
-                qw = (m02 - m20) / s;
-                qx = (m01 + m10) / s;
-                qy = 0.25 * s;
-                qz = (m12 + m21) / s;
-            }
-            else
-            {
-                double s = Math.Sqrt(1.0 + m22 - m00 - m11) * 2; // 4z
-                qw = (m10 - m01) / s;
-                qx = (m02 + m20) / s;
-                qy = (m12 + m21) / s;
-                qz = 0.25 * s;
-            }
-            double n = Math.Sqrt(qx * qx + qy * qy + qz * qz + qw * qw);
-            return new Quaternion((float)(qx / n), (float)(qy / n), (float)(qz / n), (float)(qw / n));
-        }
-
         public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
         {
             double ax = fromDirection.x, ay = fromDirection.y, az = fromDirection.z;
@@ -306,34 +181,7 @@ namespace UnityEngine
             return new Quaternion((float)(cx / n), (float)(cy / n), (float)(cz / n), (float)(w / n));
         }
 
-        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection) { this = FromToRotation(fromDirection, toDirection); }
-
         // ---- interpolation ----
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            double dot = (double)a.x * b.x + (double)a.y * b.y + (double)a.z * b.z + (double)a.w * b.w;
-            double bx = b.x, by = b.y, bz = b.z, bw = b.w;
-            if (dot < 0) { dot = -dot; bx = -bx; by = -by; bz = -bz; bw = -bw; } // shortest path
-            double s0, s1;
-            if (dot > 0.9999)
-            {
-                s0 = 1 - t; s1 = t;
-            }
-            else
-            {
-                double theta = Math.Acos(Math.Min(1.0, dot));
-                double sin = Math.Sin(theta);
-                s0 = Math.Sin((1 - t) * theta) / sin;
-                s1 = Math.Sin(t * theta) / sin;
-            }
-            double rx = s0 * a.x + s1 * bx, ry = s0 * a.y + s1 * by, rz = s0 * a.z + s1 * bz, rw = s0 * a.w + s1 * bw;
-            double n = Math.Sqrt(rx * rx + ry * ry + rz * rz + rw * rw);
-            if (n < 1e-12) return identity;
-            return new Quaternion((float)(rx / n), (float)(ry / n), (float)(rz / n), (float)(rw / n));
-        }
 
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
 
@@ -349,13 +197,6 @@ namespace UnityEngine
             return Normalize(r);
         }
 
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0.0f) return to;
-            return SlerpUnclamped(from, to, Mathf.Min(1.0f, maxDegreesDelta / angle));
-        }
-
         // ---- object ----
 
         public override bool Equals(object other) { return other is Quaternion && Equals((Quaternion)other); }
@@ -363,7 +204,6 @@ namespace UnityEngine
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
 
         public override string ToString() { return ToString(null, null); }
-        public string ToString(string format) { return ToString(format, null); }
         public string ToString(string format, IFormatProvider formatProvider)
         {
             if (string.IsNullOrEmpty(format)) format = "F5";

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Vector3 (Unity engine): 3D vector value type (left-handed, Y up) with Unity's helpers, operators and approximate ==.
+// Stand-in for UnityEngine.Vector3 (Unity engine): 3D vector value type (left-handed, Y up) with Unity's helpers and operators.
 using System;
 using System.Runtime.Serialization;
 using System.Globalization;
@@ -16,7 +16,6 @@ namespace UnityEngine
         public float z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
         public float this[int index]
         {
@@ -42,18 +41,12 @@ namespace UnityEngine
             }
         }
 
-        public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
-
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
         public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
-        public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
         public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
         public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
-        public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
-        public static Vector3 positiveInfinity { get { return new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity); } }
-        public static Vector3 negativeInfinity { get { return new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity); } }
 
         // computed, so not written when the game serializes a Vector3 to JSON (x, y, z are)
         [IgnoreDataMember] public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
@@ -61,7 +54,6 @@ namespace UnityEngine
         [IgnoreDataMember] public Vector3 normalized { get { return Normalize(this); } }
 
         public static float Magnitude(Vector3 vector) { return vector.magnitude; }
-        public static float SqrMagnitude(Vector3 vector) { return vector.sqrMagnitude; }
 
         public static Vector3 Normalize(Vector3 value)
         {
@@ -71,7 +63,6 @@ namespace UnityEngine
         }
         public void Normalize() { this = Normalize(this); }
 
-        public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 
         public static float Dot(Vector3 lhs, Vector3 rhs) { return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z; }
@@ -81,11 +72,6 @@ namespace UnityEngine
                 lhs.y * rhs.z - lhs.z * rhs.y,
                 lhs.z * rhs.x - lhs.x * rhs.z,
                 lhs.x * rhs.y - lhs.y * rhs.x);
-        }
-        public static float Distance(Vector3 a, Vector3 b)
-        {
-            float dx = a.x - b.x, dy = a.y - b.y, dz = a.z - b.z;
-            return (float)Math.Sqrt(dx * dx + dy * dy + dz * dz);
         }
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
@@ -97,105 +83,6 @@ namespace UnityEngine
         {
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-        public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
-        {
-            // Direction turns at constant speed about the axis between a and b; length is interpolated linearly.
-            float magA = a.magnitude, magB = b.magnitude;
-            if (magA < kEpsilon || magB < kEpsilon) return LerpUnclamped(a, b, t);
-            Vector3 na = a / magA, nb = b / magB;
-            float dot = Mathf.Clamp(Dot(na, nb), -1f, 1f);
-            float mag = magA + (magB - magA) * t;
-            if (dot > 1f - 1e-6f) return LerpUnclamped(na, nb, t).normalized * mag;
-            Vector3 axis;
-            if (dot < -1f + 1e-6f)
-            {
-                axis = Cross(na, Vector3.right);
-                if (axis.sqrMagnitude < 1e-6f) axis = Cross(na, Vector3.up);
-            }
-            else axis = Cross(na, nb);
-            float angle = (float)Math.Acos(dot) * Mathf.Rad2Deg * t;
-            return (Quaternion.AngleAxis(angle, axis) * na) * mag;
-        }
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-        {
-            float toX = target.x - current.x, toY = target.y - current.y, toZ = target.z - current.z;
-            float sqdist = toX * toX + toY * toY + toZ * toZ;
-            if (sqdist == 0 || (maxDistanceDelta >= 0 && sqdist <= maxDistanceDelta * maxDistanceDelta)) return target;
-            float dist = (float)Math.Sqrt(sqdist);
-            return new Vector3(current.x + toX / dist * maxDistanceDelta,
-                               current.y + toY / dist * maxDistanceDelta,
-                               current.z + toZ / dist * maxDistanceDelta);
-        }
-        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-        {
-            float magC = current.magnitude, magT = target.magnitude;
-            float angle = Angle(current, target) * Mathf.Deg2Rad;
-            float newMag = Mathf.MoveTowards(magC, magT, maxMagnitudeDelta);
-            if (angle < 1e-6f || magC < kEpsilon || magT < kEpsilon)
-                return (magT > kEpsilon ? target / magT : (magC > kEpsilon ? current / magC : zero)) * newMag;
-            float t = Mathf.Min(1f, maxRadiansDelta / angle);
-            return SlerpUnclamped(current / magC, target / magT, t) * newMag;
-        }
-
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
-        }
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-        }
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            smoothTime = Mathf.Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-
-            Vector3 change = current - target;
-            Vector3 originalTo = target;
-            float maxChange = maxSpeed * smoothTime;
-            change = ClampMagnitude(change, maxChange);
-            target = current - change;
-
-            Vector3 temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            Vector3 output = target + (change + temp) * exp;
-
-            Vector3 origMinusCurrent = originalTo - current;
-            Vector3 outMinusOrig = output - originalTo;
-            if (Dot(origMinusCurrent, outMinusOrig) > 0)
-            {
-                output = originalTo;
-                currentVelocity = (output - originalTo) / deltaTime;
-            }
-            return output;
-        }
-
-        public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-        {
-            float sqrMag = Dot(onNormal, onNormal);
-            if (sqrMag < Mathf.Epsilon) return zero;
-            float dot = Dot(vector, onNormal);
-            return new Vector3(onNormal.x * dot / sqrMag, onNormal.y * dot / sqrMag, onNormal.z * dot / sqrMag);
-        }
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-        {
-            float sqrMag = Dot(planeNormal, planeNormal);
-            if (sqrMag < Mathf.Epsilon) return vector;
-            float dot = Dot(vector, planeNormal);
-            return new Vector3(vector.x - planeNormal.x * dot / sqrMag,
-                               vector.y - planeNormal.y * dot / sqrMag,
-                               vector.z - planeNormal.z * dot / sqrMag);
-        }
-        public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-        {
-            float factor = -2f * Dot(inNormal, inDirection);
-            return new Vector3(factor * inNormal.x + inDirection.x,
-                               factor * inNormal.y + inDirection.y,
-                               factor * inNormal.z + inDirection.z);
-        }
 
         // Degrees, 0..180.
         public static float Angle(Vector3 from, Vector3 to)
@@ -204,15 +91,6 @@ namespace UnityEngine
             if (denominator < kEpsilonNormalSqrt) return 0f;
             float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
             return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-        }
-        public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-        {
-            float unsignedAngle = Angle(from, to);
-            float crossX = from.y * to.z - from.z * to.y;
-            float crossY = from.z * to.x - from.x * to.z;
-            float crossZ = from.x * to.y - from.y * to.x;
-            float sign = Mathf.Sign(axis.x * crossX + axis.y * crossY + axis.z * crossZ);
-            return unsignedAngle * sign;
         }
 
         public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
@@ -238,24 +116,13 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
         public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
-
-        // Unity: approximately equal (squared distance below 1e-5 squared).
-        public static bool operator ==(Vector3 lhs, Vector3 rhs)
-        {
-            float diffX = lhs.x - rhs.x, diffY = lhs.y - rhs.y, diffZ = lhs.z - rhs.z;
-            float sqrmag = diffX * diffX + diffY * diffY + diffZ * diffZ;
-            return sqrmag < kEpsilon * kEpsilon;
-        }
-        public static bool operator !=(Vector3 lhs, Vector3 rhs) { return !(lhs == rhs); }
 
         public override bool Equals(object other) { return other is Vector3 && Equals((Vector3)other); }
         public bool Equals(Vector3 other) { return x == other.x && y == other.y && z == other.z; }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
 
         public override string ToString() { return ToString(null, null); }
-        public string ToString(string format) { return ToString(format, null); }
         public string ToString(string format, IFormatProvider formatProvider)
         {
             if (string.IsNullOrEmpty(format)) format = "F2";

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.AnimationCurve and Keyframe (Unity engine): a curve of keys evaluated like Unity, by
-// cubic Hermite interpolation with the keys' tangents (Linear gives straight lines, a plain Keyframe(time,
-// value) flat tangents), clamped to the first and last key outside them; an empty curve, which
-// is what a serialized field holds when no inspector filled it, evaluates to 0.
+// cubic Hermite interpolation with the keys' tangents, clamped to the first and last key outside them; an empty
+// curve, which is what a serialized field holds when no inspector filled it, evaluates to 0.
 using System;
 
 namespace UnityEngine
@@ -13,22 +12,10 @@ namespace UnityEngine
 
         public AnimationCurve() { m_Keys = new Keyframe[0]; }
 
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            m_Keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
-            Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
-        }
-
         public Keyframe[] keys
         {
             get { return (Keyframe[])m_Keys.Clone(); }
             set { m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
         }
 
         public float Evaluate(float time)
@@ -56,16 +43,6 @@ namespace UnityEngine
 
     public struct Keyframe
     {
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time;
-            this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
-        }
-
         public float time { get; set; }
         public float value { get; set; }
         public float inTangent { get; set; }

@@ -7,9 +7,6 @@ namespace UnityEngine
     {
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
         public float aspect { get { return Screen.height > 0 ? (float)Screen.width / Screen.height : 1f; } }
 
         public static Camera main
@@ -42,12 +39,6 @@ namespace UnityEngine
             float halfH = HalfHeight * depthAt;
             float halfW = halfH * aspect;
             return new Vector3(0.5f + local.x / (2f * halfW), 0.5f + local.y / (2f * halfH), local.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            var v = WorldToViewportPoint(position);
-            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
         }
 
         public Vector3 ViewportToWorldPoint(Vector3 position)

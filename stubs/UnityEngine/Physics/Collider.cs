@@ -2,8 +2,6 @@
 // (Unity physics): shapes that Physics tests for overlaps each fixed step. A sphere is a sphere (radius scaled by
 // the largest scale axis); a box is the world axis-aligned box around the rotated, scaled box; a capsule is a
 // box of 2r x height x 2r along its direction.
-using System;
-
 namespace UnityEngine
 {
     public class Collider : Component
@@ -106,7 +104,6 @@ namespace UnityEngine
         public Vector3 normal { get; internal set; }
         public Collider thisCollider { get; internal set; }
         public Collider otherCollider { get; internal set; }
-        public float separation { get; internal set; }
     }
 
     /// <summary>What OnCollisionEnter/Exit receive: the other collider and its body, seen from this one.</summary>
@@ -117,19 +114,9 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Rigidbody rigidbody { get; internal set; }
         public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
-        public Transform transform { get { return rigidbody != null ? rigidbody.transform : collider == null ? null : collider.transform; } }
         /// <summary>The other body's velocity minus this one's, before the blow.</summary>
         public Vector3 relativeVelocity { get; internal set; }
         /// <summary>The impulse this body received.</summary>
         public Vector3 impulse { get; internal set; }
-        public int contactCount { get { return 1; } }
-        public ContactPoint[] contacts { get { return new[] { m_Contact }; } }
-
-        public ContactPoint GetContact(int index)
-        {
-            if (index != 0)
-                throw new ArgumentOutOfRangeException(nameof(index));
-            return m_Contact;
-        }
     }
 }

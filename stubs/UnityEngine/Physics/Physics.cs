@@ -16,33 +16,13 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
-        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
-        public Transform transform { get { var rb = rigidbody; return rb != null ? rb.transform : collider == null ? null : collider.transform; } }
     }
 
     public struct LayerMask
     {
         static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "StageFloor", "Ball", "Pin" };
 
-        public int value { get; set; }
-
-        public static implicit operator int(LayerMask mask) { return mask.value; }
-        public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
-
         public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(s_Names, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Length ? s_Names[layer] : ""; }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (var name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer >= 0)
-                    mask |= 1 << layer;
-            }
-            return mask;
-        }
     }
 
     public static class Physics
@@ -87,11 +67,6 @@ namespace UnityEngine
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
-        }
-
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)

@@ -1,19 +1,15 @@
 // Stand-in for UnityEngine.Rigidbody (Unity physics): a body that Physics moves each fixed step by its velocity
 // (and gravity), slowed by drag; its rotation follows angularVelocity, slowed by angularDrag. A kinematic body is
-// only moved by its transform or MovePosition. Forces act with the mass; torques with the mass as inertia.
+// only moved by its transform.
 using System;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
         FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
         FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126,
     }
 
     public class Rigidbody : Component
@@ -36,48 +32,6 @@ namespace UnityEngine
 
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; m_Sleeping = false; } }
         public Vector3 angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; m_Sleeping = false; } }
-
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic)
-                return;
-            m_Sleeping = false;
-            if (mode == ForceMode.Force)
-                m_Acceleration += force / Mass;
-            else if (mode == ForceMode.Acceleration)
-                m_Acceleration += force;
-            else if (mode == ForceMode.Impulse)
-                m_Velocity += force / Mass;
-            else
-                m_Velocity += force;
-        }
-
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic)
-                return;
-            m_Sleeping = false;
-            if (mode == ForceMode.Force)
-                m_AngularAcceleration += torque / Mass;
-            else if (mode == ForceMode.Acceleration)
-                m_AngularAcceleration += torque;
-            else if (mode == ForceMode.Impulse)
-                m_AngularVelocity += torque / Mass;
-            else
-                m_AngularVelocity += torque;
-        }
-
-        public void MovePosition(Vector3 position) { transform.position = position; }
-        public void MoveRotation(Quaternion rotation) { transform.rotation = rotation; }
-
-        public void Sleep()
-        {
-            m_Velocity = m_AngularVelocity = Vector3.zero;
-            m_Sleeping = true;
-        }
-
-        public void WakeUp() { m_Sleeping = false; }
-        public bool IsSleeping() { return m_Sleeping; }
 
         float Mass { get { return mass > 0 ? mass : 1f; } }
 

@@ -15,7 +15,6 @@ namespace UnityEngine.SocialPlatforms
 
     public interface IUserProfile
     {
-        string id { get; }
         string userName { get; }
     }
 

@@ -17,8 +17,6 @@ public static class UtilPush
     static List<LocalPush> s_Pushes = new List<LocalPush>();
     static bool s_IsStartByPush = false;
 
-    public static List<LocalPush> Pushes { get { return s_Pushes; } }
-
     public static void Init()
     {
         s_IsStartByPush = s_Pushes.Exists(x => x.time <= DateTime.Now);
