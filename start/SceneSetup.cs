@@ -2,7 +2,6 @@
 // their code looks up (UtilFind, Transform.Find), as the scene and its prefabs would give them. Counts follow the
 // tables (Resources/Table): 10 stages, 7 daily rewards, 8 emoticons, 5 ranking rewards, Multi ids 1, 2, 3, 100,
 // 5 boxes, 4 gold products, 4 item qualities, 4 package items.
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
@@ -203,13 +202,7 @@ namespace Start
 
         static T Get<T>(object target, string field)
         {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var info = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null)
-                    return (T)info.GetValue(target);
-            }
-            throw new System.MissingFieldException(target.GetType().Name, field);
+            return (T)Scenes.FindField(target, field).GetValue(target);
         }
     }
 }

@@ -2,17 +2,12 @@
 // the local weekly ranking and the notices after a game.
 using System;
 using System.Linq;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace Bowling.Tests
 {
     public class LobbyScreenTests
     {
-        static User SavedUser()
-        {
-            return JsonConvert.DeserializeObject<User>(UtilFile.ReadDecrypt(UnityEngine.Application.persistentDataPath + "/zzzz_False.txt"));
-        }
 
         static int ListedItems(UIView view)
         {
@@ -79,7 +74,7 @@ namespace Bowling.Tests
             Assert.True(TestGame.User.pluginInfo.isFacebookLogin);
             Assert.Equal("Test Player", TestGame.User.info.UserName);
             Assert.Equal(4, (int)Assert.IsType<UIBoxOpen>(TestGame.Front).InMessage["box_id"]);
-            Assert.True(SavedUser().pluginInfo.isFacebookLogin);
+            Assert.True(TestGame.SavedUser().pluginInfo.isFacebookLogin);
             TestGame.NoExceptions();
         }
 
@@ -93,9 +88,9 @@ namespace Bowling.Tests
 
             TestGame.Press("UIOption.OnBgmClick");
             Assert.False(SoundManager.Instance.bgmAudio.isPlaying);
-            Assert.False(SavedUser().option.bgmEnable);
+            Assert.False(TestGame.SavedUser().option.bgmEnable);
             option.spinGyro.isOn = true;
-            Assert.Equal(Option.SpinType.Gyro, SavedUser().option.spinType);
+            Assert.Equal(Option.SpinType.Gyro, TestGame.SavedUser().option.spinType);
 
             TestGame.Press("UIOption.OnSaveClick");
             Assert.Contains(UtilLocal.Get(36), TestGame.Screen);
@@ -155,7 +150,7 @@ namespace Bowling.Tests
             Assert.Equal(1000 + count, TestGame.User.info.Gold);
 
             TestGame.Press("UIGameRoulette.OnX2Click");
-            Assert.Equal(1000 + 2 * count, SavedUser().info.Gold);
+            Assert.Equal(1000 + 2 * count, TestGame.SavedUser().info.Gold);
             TestGame.NoExceptions();
         }
 

@@ -16,17 +16,8 @@ namespace Bowling.Tests
 
         static UIMultiResult PlayBotGame(bool straight)
         {
-            var bot = WaitForTheBot();
-            for (int i = 0; i < 20; i++)
-            {
-                TestGame.WaitFor(() => !bot.gameObject.activeSelf || TestGame.State(bot) == BaseGameController.State.UserInput, 40);
-                if (!bot.gameObject.activeSelf)
-                    break;
-                if (straight)
-                    TestGame.Straight<MultiPin10BotController>();
-                else
-                    TestGame.ToTheSide<MultiPin10BotController>();
-            }
+            WaitForTheBot();
+            TestGame.ThrowUntilTheEnd<MultiPin10BotController>(i => straight);
             TestGame.WaitFor(() => TestGame.View<UIMultiResult>() != null, 10);
             TestGame.Wait(8);
             return TestGame.View<UIMultiResult>();

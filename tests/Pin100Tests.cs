@@ -1,7 +1,6 @@
 // The 100-pin mode: two frames against a rack of 100 pins, its rewards and its entry rules.
 using System;
 using System.Linq;
-using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
@@ -11,24 +10,10 @@ namespace Bowling.Tests
     {
         static UISinglePin100Result PlayToTheResult(bool straight)
         {
-            var controller = UnityEngine.Object.FindObjectOfType<SinglePin100Controller>();
-            TestGame.WaitFor(() => TestGame.State(controller) == BaseGameController.State.UserInput, 10);
-            for (int i = 0; i < 6 && controller.gameObject.activeSelf; i++)
-            {
-                if (straight)
-                    TestGame.Straight<SinglePin100Controller>();
-                else
-                    TestGame.ToTheSide<SinglePin100Controller>();
-            }
+            TestGame.ThrowUntilTheEnd<SinglePin100Controller>(i => straight);
             TestGame.WaitFor(() => TestGame.View<UISinglePin100Result>() != null, 10);
             TestGame.Wait(3);
             return TestGame.View<UISinglePin100Result>();
-        }
-
-        static User SavedUser()
-        {
-            var text = UtilFile.ReadDecrypt(UnityEngine.Application.persistentDataPath + "/zzzz_False.txt");
-            return JsonConvert.DeserializeObject<User>(text);
         }
 
         [Fact]
@@ -53,7 +38,7 @@ namespace Bowling.Tests
             long gold = TestGame.User.info.Gold;
             TestGame.Press("UISinglePin100Result.OnRewardClick", "0");
             Assert.Equal(gold + 200, TestGame.User.info.Gold);
-            Assert.Equal(gold + 200, SavedUser().info.Gold);
+            Assert.Equal(gold + 200, TestGame.SavedUser().info.Gold);
 
             long opened = TestGame.User.history.openBoxCount;
             int pieces = TestGame.User.inventory.Items.Sum(x => x.Piece);

@@ -1,7 +1,6 @@
 // The shop: gold products, boxes, real-money products, the hot deal and the day sale.
 using System;
 using System.Linq;
-using Newtonsoft.Json;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -16,11 +15,6 @@ namespace Bowling.Tests
         }
 
         static int Pieces() { return TestGame.User.inventory.Items.Sum(x => x.Piece); }
-
-        static User SavedUser()
-        {
-            return JsonConvert.DeserializeObject<User>(UtilFile.ReadDecrypt(UnityEngine.Application.persistentDataPath + "/zzzz_False.txt"));
-        }
 
         [Fact]
         public void FreeGoldRestartsItsTimerAndTheAdGivesGoldWhileItRuns()
@@ -117,7 +111,7 @@ namespace Bowling.Tests
             TestGame.Press("UIShopPackage.OnOkClick");
             TestGame.Wait(1);
 
-            var saved = SavedUser();
+            var saved = TestGame.SavedUser();
             Assert.Equal(11000, saved.info.Gold);
             Assert.True(saved.inventory.IsExist(104));
             Assert.Equal(15, saved.stagePlay.playPoint);

@@ -13,15 +13,7 @@ namespace Bowling.Tests
         /// <summary>Throws until the result screen: straight, or to the side when <paramref name="straight"/> says no.</summary>
         static UISingleStageResult PlayStage(Func<int, bool> straight)
         {
-            var controller = UnityEngine.Object.FindObjectOfType<SingleStageController>();
-            TestGame.WaitFor(() => TestGame.State(controller) == BaseGameController.State.UserInput, 10);
-            for (int i = 0; i < 12 && controller.gameObject.activeSelf; i++)
-            {
-                if (straight(i))
-                    TestGame.Straight<SingleStageController>();
-                else
-                    TestGame.ToTheSide<SingleStageController>();
-            }
+            TestGame.ThrowUntilTheEnd<SingleStageController>(straight);
             TestGame.WaitFor(() => TestGame.View<UISingleStageResult>() != null && TestGame.View<UISingleStageResult>().closeButton.activeSelf, 15);
             return TestGame.View<UISingleStageResult>();
         }

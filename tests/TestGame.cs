@@ -116,6 +116,29 @@ namespace Bowling.Tests
         /// <summary>A swipe that leaves upwards, then drags far to the side: the spin takes the ball off the lane.</summary>
         public static void ToTheSide<T>() where T : BaseGameController { Throw<T>(Middle, 150, 700, 400); }
 
+        /// <summary>The player's throws until the game controller ends the game (it goes inactive): straight, or to
+        /// the side where <paramref name="straight"/> says no; in a match it waits out the opponent's turns.</summary>
+        public static void ThrowUntilTheEnd<T>(Func<int, bool> straight) where T : BaseGameController
+        {
+            var controller = UnityEngine.Object.FindObjectOfType<T>();
+            for (int i = 0; i < 20; i++)
+            {
+                WaitFor(() => !controller.gameObject.activeSelf || State(controller) == BaseGameController.State.UserInput, 40);
+                if (!controller.gameObject.activeSelf)
+                    break;
+                if (straight(i))
+                    Straight<T>();
+                else
+                    ToTheSide<T>();
+            }
+        }
+
+        /// <summary>The user as the game saved it.</summary>
+        public static User SavedUser()
+        {
+            return JsonConvert.DeserializeObject<User>(UtilFile.ReadDecrypt(AppManager.Instance.GetLocalFileName()));
+        }
+
         public static UIView Front
         {
             get { return UIViewManager.Instance.GetFrontView(); }

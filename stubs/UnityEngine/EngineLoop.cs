@@ -18,7 +18,7 @@ namespace UnityEngine
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
-        static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
         static float s_FixedAccumulator;
 
         /// <summary>Exceptions thrown by game code inside the loop (logged, as Unity does).</summary>
@@ -152,7 +152,7 @@ namespace UnityEngine
 
         internal static MethodInfo FindMethod(Type type, string name)
         {
-            string key = type.FullName + "::" + name;
+            var key = (type, name);
             if (s_Methods.TryGetValue(key, out var cached))
                 return cached;
             MethodInfo found = null;
