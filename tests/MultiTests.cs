@@ -32,7 +32,8 @@ namespace Bowling.Tests
         [Fact]
         public void BattleFallsBackToTheBotAndAWinPaysDoubleTheFee()
         {
-            TestGame.BootLobby(user => user.info.Level = 2);
+            // an average of 100 picks the bot that replays Bot/102_00: it scores what that replay recorded
+            TestGame.BootLobby(user => { user.info.Level = 2; user.history.multi.averageScore = 100; });
             StartRoom(0);
             Assert.IsType<UIMultiStart>(TestGame.Front);
             var bot = WaitForTheBot();
@@ -42,7 +43,7 @@ namespace Bowling.Tests
             var result = PlayBotGame(true);
 
             Assert.Contains("score: 150", TestGame.Screen);
-            Assert.Contains("score: 37", TestGame.Screen);
+            Assert.Contains("score: 102", TestGame.Screen);
             Assert.Equal(1100, TestGame.User.info.Gold);
             Assert.Equal(150, TestGame.User.info.Exp);
             Assert.Equal(1, TestGame.User.history.multi.win);

@@ -39,6 +39,7 @@ namespace Bowling.Tests
             TestGame.Press("UISinglePin100Result.OnRewardClick", "0");
             Assert.Equal(gold + 200, TestGame.User.info.Gold);
             Assert.Equal(gold + 200, TestGame.SavedUser().info.Gold);
+            TestGame.Press("UISinglePin100Result.OnRewardClick", "1");
 
             long opened = TestGame.User.history.openBoxCount;
             int pieces = TestGame.User.inventory.Items.Sum(x => x.Piece);
@@ -47,6 +48,10 @@ namespace Bowling.Tests
             Assert.IsType<UIBoxOpen>(TestGame.Front);
             Assert.Equal(opened + 1, TestGame.User.history.openBoxCount);
             Assert.True(TestGame.User.inventory.Items.Sum(x => x.Piece) > pieces || TestGame.User.info.Gold > gold);
+
+            // every reward taken: the closing box shows the result again, then the review box over it
+            TestGame.Press("UIBoxOpen.OnConfirmClick");
+            Assert.Equal(new[] { typeof(UIMessageBox), typeof(UISinglePin100Result) }, Start.GameHost.ActiveViews().Select(v => v.GetType()));
             TestGame.NoExceptions();
         }
 

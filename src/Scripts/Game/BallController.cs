@@ -23,6 +23,7 @@ public class BallController : MonoBehaviour
     bool m_IsStopCamera = false;
     float m_RollTime = 0;
     float m_StopTime = 0;
+    float m_LastY = 0;
 
     void Awake()
     {
@@ -109,12 +110,14 @@ public class BallController : MonoBehaviour
         if (m_IsRolling == false)
             return;
 
+        // 리플레이 볼은 리플레이의 "end" 이벤트 (볼을 10 아래로 옮긴다) 에서 끝난다.
         Vector3 pos = transform.position;
-        if (pos.y < radius - 1.0f)
+        if (m_IsReplay ? pos.y < m_LastY - 5.0f : pos.y < radius - 1.0f)
         {
             End();
             return;
         }
+        m_LastY = pos.y;
 
         if (m_IsReplay == true || m_Floor == null)
             return;

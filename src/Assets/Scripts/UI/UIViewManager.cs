@@ -109,18 +109,18 @@ public class UIViewManager : SingletonMonoBehaviour<UIViewManager>
         view.HideView();
         view.RemoveView();
 
-        var callback = view.RetCallback;
-        view.RetCallback = null;
-        if (callback != null)
-            callback(view.OutMessage);
-
-        if (isFront == true && below != null && GetFrontView() == below)
+        if (isFront == true && below != null)
         {
             below.ShowView();
 
             if (OnFrontViewChanged != null)
                 OnFrontViewChanged();
         }
+
+        var callback = view.RetCallback;
+        view.RetCallback = null;
+        if (callback != null)
+            callback(view.OutMessage);
     }
 
     public void RemoveAll()
