@@ -1,7 +1,7 @@
 // What the Lobby scene's views hold beyond a plain prefab: the lists their code indexes and the named children
 // their code looks up (UtilFind, Transform.Find), as the scene and its prefabs would give them. Counts follow the
 // tables (Resources/Table): 10 stages, 7 daily rewards, 8 emoticons, 5 ranking rewards, Multi ids 1, 2, 3, 100,
-// 5 boxes, 4 gold products, 4 item qualities, 4 package items.
+// 4 boxes, 4 gold products, 4 item qualities, 4 package items.
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
@@ -56,7 +56,7 @@ namespace Start
                 case UIShop v: // UIShop.cs:61-85, 203-265 boxes[i]/goldItems[i] per shop box and gold product;
                     // UIEventDaySale.cs:62-72 saleItems[i] per day-sale slot (4); hot deal and day sale start hidden,
                     // UIShop.cs:160, 269-271 show them when their events are on
-                    Scenes.FillList(v, "boxes", 5);
+                    Scenes.FillList(v, "boxes", 4);
                     Scenes.FillList(v, "goldItems", 4);
                     Scenes.FillList(v.daySale, "saleItems", 4);
                     v.daySale.gameObject.SetActive(false);

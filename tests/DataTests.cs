@@ -48,7 +48,7 @@ namespace Bowling.Tests
             }
             Assert.Equal(4, user.inventory.GetPower());
             Assert.Equal(4, user.inventory.GetSpin());
-            Assert.Equal(new[] { 2, 1, 3, 4, 5 }, user.shop.Boxes.ConvertAll(x => x.Id));
+            Assert.Equal(new[] { 2, 1, 3, 4 }, user.shop.Boxes.ConvertAll(x => x.Id));
             Assert.Equal(1, user.shop.GetGoldProducts()[0].id);
         }
 

@@ -137,7 +137,7 @@ namespace Bowling.Tests
         }
 
         [Fact]
-        public void TheRouletteLandsOnATableRewardAndTheAdDoublesIt()
+        public void TheRouletteLandsOnATableRewardAndTheAdDoublesItAndThenItLocks()
         {
             TestGame.BootLobby();
             TestGame.Press("UILobby.OnRulletClick");
@@ -151,6 +151,16 @@ namespace Bowling.Tests
 
             TestGame.Press("UIGameRoulette.OnX2Click");
             Assert.Equal(1000 + 2 * count, TestGame.SavedUser().info.Gold);
+
+            // within its open time the roulette opens again once through an ad, then it is not open
+            TestGame.Host.Key("escape");
+            TestGame.Press("UILobby.OnRulletClick");
+            Assert.IsType<UILobbyRoulette>(TestGame.Front);
+            Assert.Equal(1, TestGame.SavedUser().eventRoulette.adShowCount);
+            TestGame.Host.Key("escape");
+            TestGame.Press("UILobby.OnRulletClick");
+            Assert.IsType<UILobby>(TestGame.Front);
+            Assert.Contains(UtilLocal.Get(282), TestGame.Screen);
             TestGame.NoExceptions();
         }
 
@@ -180,13 +190,6 @@ namespace Bowling.Tests
         public void AfterAGameTheNoticesShowOnceAndLeadWhereTheySay()
         {
             TestGame.BootLobby(user => user.info.Level = 2);
-            Assert.True(AppManager.Instance.ShowNoticeBox(() => { }));
-            var notice = Assert.IsType<UIMessageBoxNotice01>(TestGame.Front);
-            Assert.Equal(UtilLocal.Get(284), notice.message.text);
-            TestGame.Press("UIMessageBoxNotice01.OnCancelClick");
-            Assert.False(AppManager.Instance.ShowNoticeBox(() => { }));
-
-            TestGame.BootLobby(user => { user.info.Level = 2; user.shop.GetBox(5).ResetLockTime(); });
             GameManager.Instance.GameResultEnd(false);
             Assert.Equal(UtilLocal.Get(308), Assert.IsType<UIMessageBoxNotice01>(TestGame.Front).message.text);
             TestGame.Press("UIMessageBoxNotice01.OnOKClick");

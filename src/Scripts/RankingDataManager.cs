@@ -284,7 +284,7 @@ public class RankingDataManager : SingletonMonoBehaviour<RankingDataManager>
 
         DayOfWeek firstDayOfWeek = DayOfWeek.Monday;
 
-        int gap = (int)today.DayOfWeek - (int)firstDayOfWeek;
+        int gap = ((int)today.DayOfWeek - (int)firstDayOfWeek + 7) % 7;
 
         today = today.AddDays(-gap);
 

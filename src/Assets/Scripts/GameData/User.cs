@@ -14,6 +14,7 @@ public class User
     Shop m_Shop = new Shop();
     EventDaily m_EventDaily = new EventDaily();
     EventPin100 m_EventPin100 = new EventPin100();
+    EventRoulette m_EventRoulette = new EventRoulette();
     EventHotDeal m_EventHotDeal = new EventHotDeal();
     EventDaySale m_EventDaySale = new EventDaySale();
     EventDayMulti m_EventDayMulti = new EventDayMulti();
@@ -72,6 +73,11 @@ public class User
     {
         get { return m_EventPin100; }
         set { m_EventPin100 = value; }
+    }
+    public EventRoulette eventRoulette
+    {
+        get { return m_EventRoulette; }
+        set { m_EventRoulette = value; }
     }
     public EventHotDeal eventHotDeal
     {

@@ -231,7 +231,43 @@ public class UILobby : UIView
 
     public void OnRulletClick()
     {
-        UIViewManager.Instance.PushView(typeof(UILobbyRoulette));
+        EventRoulette eventRoulette = AppManager.Instance.User.eventRoulette;
+        if (eventRoulette.GetLeftTime().TotalSeconds <= 0)
+        {
+            eventRoulette.ResetLockTime();
+            AppManager.Instance.SaveLocalData();
+            UIViewManager.Instance.PushView(typeof(UILobbyRoulette));
+            return;
+        }
+
+        if (eventRoulette.IsLeftAd())
+        {
+            if (AdMobManager.Instance.IsRewardVideoLoaded())
+            {
+                AdMobManager.Instance.ShowRewardVideo((success) =>
+                {
+                    if (success)
+                    {
+                        eventRoulette.adShowCount++;
+                        AppManager.Instance.SaveLocalData();
+                        UIViewManager.Instance.PushView(typeof(UILobbyRoulette));
+                    }
+                    else
+                    {
+                        UIViewManager.Instance.Common.ShowTextNotice(UtilLocal.Get(21));
+                    }
+
+                }, "lobby_roulette_lefttime");
+            }
+            else
+            {
+                AdMobManager.Instance.ShowRewardVideoError();
+            }
+        }
+        else
+        {
+            UIViewManager.Instance.Common.ShowTextNotice(UtilLocal.Get(282)); // 입장 시간이 아닌 경우
+        }
     }
 
     public void OnEventDailyClick()
