@@ -1,6 +1,7 @@
-// The start's frame loop and typed commands: press <View>.<Method> [args], swipe x0 y0 x1 y1, key escape,
-// wait <seconds>, pause, resume, screen, quit.
+// The start's frame loop and typed commands: press <View>.<Method> [args], tap <View>.<field> <index>,
+// swipe x0 y0 x1 y1, key escape, wait <seconds>, pause, resume, screen, quit.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -48,6 +49,9 @@ namespace Start
                     case "press":
                         Press(parts[1], parts.Skip(2).ToArray());
                         break;
+                    case "tap":
+                        Tap(parts[1], int.Parse(parts[2], CultureInfo.InvariantCulture));
+                        break;
                     case "swipe":
                         Swipe(Number(parts[1]), Number(parts[2]), Number(parts[3]), Number(parts[4]));
                         break;
@@ -81,9 +85,10 @@ namespace Start
             {
                 m_Out.WriteLine("missing arguments: " + line.Trim());
             }
-            catch (FormatException)
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is ArgumentException
+                || e is OverflowException || e is MissingMemberException)
             {
-                m_Out.WriteLine("bad number in: " + line.Trim());
+                m_Out.WriteLine("bad argument in: " + line.Trim());
             }
             if (Application.QuitRequested)
                 Quit = true;
@@ -91,39 +96,75 @@ namespace Start
 
         static float Number(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
 
-        /// <summary>What a button wired to that handler does: call it on the active view of that type.</summary>
+        /// <summary>What a button wired in the editor to that public handler does: call it on the active view of
+        /// that type.</summary>
         public bool Press(string target, params string[] args)
         {
-            int dot = target.LastIndexOf('.');
-            string typeName = dot < 0 ? target : target.Substring(0, dot);
-            string methodName = dot < 0 ? "" : target.Substring(dot + 1);
-            var component = FindActive(typeName);
+            string methodName;
+            var component = Target(target, out methodName);
             if (component == null)
-            {
-                m_Out.WriteLine("no active " + typeName + " on the screen");
                 return false;
-            }
-            var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
             if (method == null)
             {
-                m_Out.WriteLine(typeName + " has no handler " + methodName + " taking " + args.Length + " argument(s)");
+                m_Out.WriteLine(component.GetType().Name + " has no public handler " + methodName + " taking " + args.Length + " argument(s)");
                 return false;
             }
             var ps = method.GetParameters();
             var values = new object[args.Length];
             for (int i = 0; i < args.Length; i++)
                 values[i] = Convert(args[i], ps[i].ParameterType);
+            Run(() => method.Invoke(component, values));
+            return true;
+        }
+
+        /// <summary>A touch on item <paramref name="index"/> of that list of the active view (a Transform's items are
+        /// its children): its Button (the item's Button field, or the one on its object) clicks when it is active in
+        /// the hierarchy and interactable.</summary>
+        public bool Tap(string target, int index)
+        {
+            string fieldName;
+            var component = Target(target, out fieldName);
+            if (component == null)
+                return false;
+            var item = ((IEnumerable)Scenes.FindField(component, fieldName).GetValue(component)).Cast<object>().ElementAt(index);
+            var field = item.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .FirstOrDefault(f => f.FieldType == typeof(Button));
+            var button = field != null ? (Button)field.GetValue(item) : ((Component)item).GetComponent<Button>();
+            if (!button.gameObject.activeInHierarchy || !button.interactable)
+            {
+                m_Out.WriteLine("the button of " + target + " " + index + " is not available");
+                return false;
+            }
+            Run(button.onClick.Invoke);
+            return true;
+        }
+
+        /// <summary>The active component that <paramref name="target"/> (View.member) names, and the member's name.</summary>
+        Component Target(string target, out string member)
+        {
+            int dot = target.LastIndexOf('.');
+            string typeName = dot < 0 ? target : target.Substring(0, dot);
+            member = dot < 0 ? "" : target.Substring(dot + 1);
+            var component = FindActive(typeName);
+            if (component == null)
+                m_Out.WriteLine("no active " + typeName + " on the screen");
+            return component;
+        }
+
+        /// <summary>A handler runs as in the engine (what it throws is logged), then a frame.</summary>
+        static void Run(Action handler)
+        {
             try
             {
-                method.Invoke(component, values);
+                handler();
             }
-            catch (TargetInvocationException e)
+            catch (Exception e)
             {
-                EngineLoop.Report(e.InnerException ?? e);
+                EngineLoop.Report(e is TargetInvocationException ? e.InnerException : e);
             }
             EngineLoop.Step(FrameTime);
-            return true;
         }
 
         static object Convert(string text, Type type)

@@ -20,19 +20,19 @@ namespace Bowling.Tests
             TestGame.BootLobby(user => { user.inventory.AddItem(103, 10); user.inventory.AddItem(102, 2); });
             TestGame.Press("UIBottom.OnEquipClick");
             var equip = Assert.IsType<UIEquip>(TestGame.Front);
-            TestGame.Press("UIEquip.OnToggleChanged", "true", "Ball");
-            Assert.Equal(3, ListedItems(equip));
             TestGame.Press("UIEquip.OnToggleChanged", "true", "NotOwn");
             Assert.Equal(20 - 6, ListedItems(equip));
+            TestGame.Press("UIEquip.OnToggleChanged", "true", "Ball");
+            Assert.Equal(3, ListedItems(equip));
 
-            TestGame.Press("UIEquip.OnOwnItemClick", "103");
+            TestGame.Tap("UIEquip.ItemParent", 0);
             Assert.Equal(UtilLocal.Get(152), Assert.IsType<UIMessageBoxEquip01>(TestGame.Front).message.text);
             TestGame.Press("UIMessageBoxEquip01.OnOKClick");
             Assert.Equal(103, TestGame.User.inventory.GetSlot(ItemType.Ball).ItemId);
             Assert.Equal("6", equip.statPower.text);
             Assert.Equal("6", equip.statSpin.text);
 
-            TestGame.Press("UIEquip.OnOwnItemClick", "102");
+            TestGame.Tap("UIEquip.ItemParent", 2);
             Assert.IsType<UIMessageBoxEquip02>(TestGame.Front);
             TestGame.Press("UIMessageBoxEquip02.OnOKClick");
             Assert.IsType<UIShop>(TestGame.Front);
@@ -50,7 +50,7 @@ namespace Bowling.Tests
             TestGame.WaitFor(() => TestGame.State(bot) == BaseGameController.State.UserInput, 20);
 
             TestGame.Press("UIMultiPlay.OnItemChangeClick");
-            TestGame.Press("UIEquipInGame.OnOwnItemClick", "103");
+            TestGame.Tap("UIEquipInGame.ItemParent", 0);
             TestGame.Press("UIMessageBoxEquip01.OnOKClick");
             TestGame.Press("UIEquipInGame.OnCancelClick");
 

@@ -116,7 +116,7 @@ namespace Bowling.Tests
             var emoticon = TestGame.View<UIMultiPlay>().emoticon;
 
             UnityEngine.Random.InitState(1);
-            TestGame.Press("UIMultiEmoticon.OnIconClick", "3");
+            TestGame.Tap("UIMultiEmoticon.deckItems", 2);
 
             Assert.True(emoticon.me.root.activeSelf);
             Assert.False(emoticon.opponet.root.activeSelf);

@@ -36,14 +36,14 @@ namespace Bowling.Tests
             Assert.True(result.rewards[2].button.interactable);
 
             long gold = TestGame.User.info.Gold;
-            TestGame.Press("UISinglePin100Result.OnRewardClick", "0");
+            TestGame.Tap("UISinglePin100Result.rewards", 0);
             Assert.Equal(gold + 200, TestGame.User.info.Gold);
             Assert.Equal(gold + 200, TestGame.SavedUser().info.Gold);
 
             long opened = TestGame.User.history.openBoxCount;
             int pieces = TestGame.User.inventory.Items.Sum(x => x.Piece);
             gold = TestGame.User.info.Gold;
-            TestGame.Press("UISinglePin100Result.OnRewardClick", "2");
+            TestGame.Tap("UISinglePin100Result.rewards", 2);
             Assert.IsType<UIBoxOpen>(TestGame.Front);
             Assert.Equal(opened + 1, TestGame.User.history.openBoxCount);
             Assert.True(TestGame.User.inventory.Items.Sum(x => x.Piece) > pieces || TestGame.User.info.Gold > gold);

@@ -151,7 +151,7 @@ namespace Bowling.Tests
 
             var first = sale.saleItems[0];
             int price = first.GetItemTable().Price;
-            shop.daySale.saleItems[0].button.onClick.Invoke();
+            TestGame.Tap("UIEventDaySale.saleItems", 0);
             TestGame.Press("UIMessageBoxDaySale.OnOKClick");
             Assert.Equal(1000 - price, TestGame.User.info.Gold);
             Assert.Equal(1, TestGame.User.inventory.GetItem(first.id).Piece);

@@ -21,7 +21,7 @@ namespace Bowling.Tests
         static void StartStageFromTheList(int stage)
         {
             TestGame.Press("UILobby.OnStageClick");
-            TestGame.Press("UIStageList.OnStageClick", stage.ToString());
+            TestGame.Tap("UIStageList.stages", stage - 1);
         }
 
         [Fact]
@@ -144,13 +144,27 @@ namespace Bowling.Tests
             TestGame.BootLobby(user => { user.stagePlay.AddStar(1, 1); user.stagePlay.AddStar(2, 1); user.stagePlay.AddStar(3, 1); });
             TestGame.Press("UILobby.OnStageClick");
 
-            TestGame.Press("UIStageList.OnStageClick", "3");
+            TestGame.Tap("UIStageList.stages", 2);
             Assert.Equal(1500, TestGame.User.info.Gold);
             Assert.False(TestGame.User.stagePlay.IsBonusReward(3));
 
-            TestGame.Press("UIStageList.OnStageClick", "3");
+            TestGame.Tap("UIStageList.stages", 2);
             Assert.Equal(1500, TestGame.User.info.Gold);
             Assert.Equal(4, TestGame.User.stagePlay.playPoint);
+            TestGame.NoExceptions();
+        }
+
+        [Fact]
+        public void ALockedStageDoesNotTapAndABadArgumentIsOneLine()
+        {
+            TestGame.BootLobby();
+            TestGame.Press("UILobby.OnStageClick");
+            Assert.False(TestGame.Host.Tap("UIStageList.stages", 1));
+            Assert.Equal(5, TestGame.User.stagePlay.playPoint);
+
+            var output = new System.IO.StringWriter();
+            new Start.GameHost(output).Execute("tap UIStageList.stages 10");
+            Assert.Equal("bad argument in: tap UIStageList.stages 10", output.ToString().Trim());
             TestGame.NoExceptions();
         }
 

@@ -82,6 +82,11 @@ namespace Bowling.Tests
             Assert.True(Host.Press(target, args), "press " + target);
         }
 
+        public static void Tap(string target, int index)
+        {
+            Assert.True(Host.Tap(target, index), "tap " + target + " " + index);
+        }
+
         public static void Wait(float seconds)
         {
             EngineLoop.Run(seconds, GameHost.FrameTime);
