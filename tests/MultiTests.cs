@@ -1,6 +1,8 @@
 // Online 1-to-1 matches: nobody else is online, so matching times out and the bot plays its recorded game.
 using System;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -142,6 +144,32 @@ namespace Bowling.Tests
             Assert.Contains("Name: " + TestGame.User.info.UserName, screen);
             Assert.Contains("Ranking: 1", screen);
             Assert.Contains("Score: " + UtilLocal.Get(321, 1, 0), screen);
+            TestGame.NoExceptions();
+        }
+
+        [Fact]
+        public void AClosedEventDayPeriodPaysTheRewardForTheRankOnce()
+        {
+            TestGame.BootLobby(user => user.info.Level = 3);
+            TestGame.Press("UILobby.OnEventDayPvPClick");
+            TestGame.Press("UIEventDayMulti.OnStartGameClick");
+            PlayBotGame(true);
+            var file = Path.Combine(UnityEngine.Application.persistentDataPath, "database.json");
+            var tree = JObject.Parse(File.ReadAllText(file));
+            tree["evt_dm_v1"]["created"] = DateTimeOffset.UtcNow.AddHours(-13).ToUnixTimeMilliseconds();
+            File.WriteAllText(file, tree.ToString());
+
+            TestGame.Boot();
+            TestGame.Press("UILobby.OnEventDayPvPClick");
+            Assert.Contains(UtilLocal.Get(211, 1), TestGame.Screen);
+            long gold = TestGame.User.info.Gold;
+            TestGame.Press("UIEventDayMulti.OnRewardClick");
+            var reward = TableManager.Instance.GetRankingRewards().First(r => r.RankMin <= 1 && r.RankMax >= 1);
+            Assert.Equal(gold + reward.RewardCount, TestGame.SavedUser().info.Gold);
+
+            TestGame.Boot();
+            TestGame.Press("UILobby.OnEventDayPvPClick");
+            Assert.DoesNotContain(UtilLocal.Get(211, 1), TestGame.Screen);
             TestGame.NoExceptions();
         }
     }

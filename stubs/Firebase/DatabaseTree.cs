@@ -1,11 +1,13 @@
-// Stand-in for the Firebase Realtime Database server (Firebase SDK): the data lives in one in-memory tree,
-// cleared when the engine resets. Nodes are Dictionary<string, object> or leaves (long, double, string, bool).
+// Stand-in for the Firebase Realtime Database server (Firebase SDK): the data lives in one tree, kept in
+// database.json under Application.persistentDataPath: read when first used after an engine reset, written after
+// each change. Nodes are Dictionary<string, object> or leaves (long, double, string, bool).
 // Values are stored as the server stores them: whole numbers as long, other numbers as double, lists as
 // objects keyed "0", "1"..., ServerValue.Timestamp as the Unix time in milliseconds, empty nodes removed; and
 // read back as the SDK hands them: an object whose keys are mostly 0..n-1 comes back as a List<object>.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Text.Json;
 using UnityEngine;
 
@@ -15,6 +17,9 @@ namespace Firebase.Database
     {
         internal static readonly object Lock = new object();
         static object s_Root;
+        static bool s_Loaded;
+
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "database.json"); } }
 
         static DatabaseTree()
         {
@@ -22,7 +27,7 @@ namespace Firebase.Database
             {
                 lock (Lock)
                 {
-                    s_Root = null;
+                    s_Loaded = false;
                 }
             };
         }
@@ -37,7 +42,7 @@ namespace Firebase.Database
         {
             lock (Lock)
             {
-                return Copy(Find(s_Root, path));
+                return Copy(Find(Root, path));
             }
         }
 
@@ -46,7 +51,19 @@ namespace Firebase.Database
         {
             lock (Lock)
             {
-                s_Root = SetIn(s_Root, path, 0, node);
+                s_Root = SetIn(Root, path, 0, node);
+                File.WriteAllText(FilePath, JsonSerializer.Serialize(s_Root));
+            }
+        }
+
+        static object Root
+        {
+            get
+            {
+                if (!s_Loaded)
+                    s_Root = File.Exists(FilePath) ? FromJson(File.ReadAllText(FilePath)) : null;
+                s_Loaded = true;
+                return s_Root;
             }
         }
 
