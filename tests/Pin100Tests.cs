@@ -39,7 +39,7 @@ namespace Bowling.Tests
             TestGame.Tap("UISinglePin100Result.rewards", 0);
             Assert.Equal(gold + 200, TestGame.User.info.Gold);
             Assert.Equal(gold + 200, TestGame.SavedUser().info.Gold);
-            TestGame.Press("UISinglePin100Result.OnRewardClick", "1");
+            TestGame.Tap("UISinglePin100Result.rewards", 1);
 
             long opened = TestGame.User.history.openBoxCount;
             int pieces = TestGame.User.inventory.Items.Sum(x => x.Piece);

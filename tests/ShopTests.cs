@@ -142,7 +142,8 @@ namespace Bowling.Tests
         [Fact]
         public void TheDaySaleSellsPiecesForGoldAndTheAdRerollsThem()
         {
-            TestGame.BootLobby(user => user.history.openBoxCount = 1);
+            // enough gold for any piece on sale (a legend piece costs 2,000)
+            TestGame.BootLobby(user => { user.history.openBoxCount = 1; user.info.Gold = 2000; });
             var shop = OpenShop();
             TestGame.Wait(0.2f);
             Assert.True(shop.daySale.gameObject.activeSelf);
@@ -153,7 +154,7 @@ namespace Bowling.Tests
             int price = first.GetItemTable().Price;
             TestGame.Tap("UIEventDaySale.saleItems", 0);
             TestGame.Press("UIMessageBoxDaySale.OnOKClick");
-            Assert.Equal(1000 - price, TestGame.User.info.Gold);
+            Assert.Equal(2000 - price, TestGame.User.info.Gold);
             Assert.Equal(1, TestGame.User.inventory.GetItem(first.id).Piece);
 
             TestGame.User.info.Gold = 0;
