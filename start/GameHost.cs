@@ -1,4 +1,4 @@
-// The start's frame loop and typed commands: press <View>.<Method> [args], tap <View>.<field> <index>,
+// The start's frame loop and typed commands: press <View>.<Method> [args], tap <View>.<field> [index],
 // swipe x0 y0 x1 y1, key escape, wait <seconds>, pause, resume, screen, quit.
 using System;
 using System.Collections;
@@ -50,7 +50,7 @@ namespace Start
                         Press(parts[1], parts.Skip(2).ToArray());
                         break;
                     case "tap":
-                        Tap(parts[1], int.Parse(parts[2], CultureInfo.InvariantCulture));
+                        Tap(parts[1], parts.Length > 2 ? int.Parse(parts[2], CultureInfo.InvariantCulture) : -1);
                         break;
                     case "swipe":
                         Swipe(Number(parts[1]), Number(parts[2]), Number(parts[3]), Number(parts[4]));
@@ -120,24 +120,28 @@ namespace Start
         }
 
         /// <summary>A touch on item <paramref name="index"/> of that list of the active view (a Transform's items are
-        /// its children): its Button (the item's Button field, or the one on its object) clicks when it is active in
-        /// the hierarchy and interactable.</summary>
-        public bool Tap(string target, int index)
+        /// its children), or on that Toggle or Button field with no index: a Toggle, or the item's Button (its Button
+        /// field, or the one on its object), works when it is active in the hierarchy and interactable. A Button
+        /// clicks; a Toggle flips isOn, as Unity's click does.</summary>
+        public bool Tap(string target, int index = -1)
         {
             string fieldName;
             var component = Target(target, out fieldName);
             if (component == null)
                 return false;
-            var item = ((IEnumerable)Scenes.FindField(component, fieldName).GetValue(component)).Cast<object>().ElementAt(index);
+            var item = Scenes.FindField(component, fieldName).GetValue(component);
+            if (index >= 0)
+                item = ((IEnumerable)item).Cast<object>().ElementAt(index);
             var field = item.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .FirstOrDefault(f => f.FieldType == typeof(Button));
-            var button = field != null ? (Button)field.GetValue(item) : ((Component)item).GetComponent<Button>();
+            var button = item as Selectable ?? (field != null ? (Button)field.GetValue(item) : ((Component)item).GetComponent<Button>());
             if (!button.gameObject.activeInHierarchy || !button.interactable)
             {
-                m_Out.WriteLine("the button of " + target + " " + index + " is not available");
+                m_Out.WriteLine("the button of " + target + (index >= 0 ? " " + index : "") + " is not available");
                 return false;
             }
-            Run(button.onClick.Invoke);
+            var toggle = button as Toggle;
+            Run(toggle != null ? () => toggle.isOn = !toggle.isOn : (Action)((Button)button).onClick.Invoke);
             return true;
         }
 

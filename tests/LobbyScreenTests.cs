@@ -20,9 +20,9 @@ namespace Bowling.Tests
             TestGame.BootLobby(user => { user.inventory.AddItem(103, 10); user.inventory.AddItem(102, 2); });
             TestGame.Press("UIBottom.OnEquipClick");
             var equip = Assert.IsType<UIEquip>(TestGame.Front);
-            TestGame.Press("UIEquip.OnToggleChanged", "true", "NotOwn");
+            TestGame.Tap("UIEquip.Toggles", 4);
             Assert.Equal(20 - 6, ListedItems(equip));
-            TestGame.Press("UIEquip.OnToggleChanged", "true", "Ball");
+            TestGame.Tap("UIEquip.Toggles", 0);
             Assert.Equal(3, ListedItems(equip));
 
             TestGame.Tap("UIEquip.ItemParent", 0);
@@ -89,7 +89,9 @@ namespace Bowling.Tests
             TestGame.Press("UIOption.OnBgmClick");
             Assert.False(SoundManager.Instance.bgmAudio.isPlaying);
             Assert.False(TestGame.SavedUser().option.bgmEnable);
-            option.spinGyro.isOn = true;
+            TestGame.Tap("UIOption.spinGyro");
+            TestGame.Tap("UIOption.spinGyro");
+            Assert.True(option.spinGyro.isOn);
             Assert.Equal(Option.SpinType.Gyro, TestGame.SavedUser().option.spinType);
 
             TestGame.Press("UIOption.OnSaveClick");

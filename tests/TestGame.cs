@@ -82,7 +82,7 @@ namespace Bowling.Tests
             Assert.True(Host.Press(target, args), "press " + target);
         }
 
-        public static void Tap(string target, int index)
+        public static void Tap(string target, int index = -1)
         {
             Assert.True(Host.Tap(target, index), "tap " + target + " " + index);
         }
