@@ -52,6 +52,7 @@ namespace Bowling.Tests
             TestGame.Press("UIMultiPlay.OnItemChangeClick");
             TestGame.Tap("UIEquipInGame.ItemParent", 0);
             TestGame.Press("UIMessageBoxEquip01.OnOKClick");
+            Assert.Equal("6", TestGame.View<UIEquipInGame>().statPower.text);
             TestGame.Press("UIEquipInGame.OnCancelClick");
 
             Assert.Equal("Ball_03(Clone)", UnityEngine.Object.FindObjectOfType<BallController>().name);
@@ -69,6 +70,8 @@ namespace Bowling.Tests
             Assert.Contains("ItemName: " + UtilLocal.Get(TableManager.Instance.GetItem(101).ItemName), screen);
             Assert.Contains(UtilLocal.Get(75, 4, 3), screen);
 
+            // the first login was cancelled; the second goes through
+            FacebookManager.Instance.OnLoginIn(false);
             TestGame.Press("UIProfile.OnFacebookLogin");
 
             Assert.True(TestGame.User.pluginInfo.isFacebookLogin);

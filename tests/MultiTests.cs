@@ -34,8 +34,8 @@ namespace Bowling.Tests
         [Fact]
         public void BattleFallsBackToTheBotAndAWinPaysDoubleTheFee()
         {
-            // an average of 100 picks the bot that replays Bot/102_00: it scores what that replay recorded
-            TestGame.BootLobby(user => { user.info.Level = 2; user.history.multi.averageScore = 100; });
+            // an average of 100 over three games picks the bot that replays Bot/102_00: it scores what that replay recorded
+            TestGame.BootLobby(user => { user.info.Level = 2; user.history.multi.lose = 3; user.history.multi.averageScore = 100; });
             StartRoom(0);
             Assert.IsType<UIMultiStart>(TestGame.Front);
             var bot = WaitForTheBot();
@@ -49,6 +49,7 @@ namespace Bowling.Tests
             Assert.Equal(1100, TestGame.User.info.Gold);
             Assert.Equal(150, TestGame.User.info.Exp);
             Assert.Equal(1, TestGame.User.history.multi.win);
+            Assert.Equal((3 * 100 + 150) / 4, TestGame.User.history.multi.averageScore);
             TestGame.NoExceptions();
         }
 

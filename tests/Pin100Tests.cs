@@ -56,6 +56,21 @@ namespace Bowling.Tests
         }
 
         [Fact]
+        public void TakingAGoldRewardLastAlsoEndsTheResult()
+        {
+            TestGame.BootLobby(user => user.info.Level = 4);
+            TestGame.Press("UILobby.On100PinClick");
+            PlayToTheResult(true);
+            TestGame.Tap("UISinglePin100Result.rewards", 2);
+            TestGame.Press("UIBoxOpen.OnConfirmClick");
+            TestGame.Tap("UISinglePin100Result.rewards", 0);
+            TestGame.Tap("UISinglePin100Result.rewards", 1);
+
+            Assert.Equal(UtilLocal.Get(24), Assert.IsType<UIMessageBox>(TestGame.Front).message.text);
+            TestGame.NoExceptions();
+        }
+
+        [Fact]
         public void EntryNeedsTheLevelThenTheLockOrAnAd()
         {
             TestGame.BootLobby(user => user.info.Level = 3);

@@ -94,6 +94,20 @@ namespace Bowling.Tests
         }
 
         [Fact]
+        public void AScoreAboveTheThirdGoalFillsTheGaugeBetweenItsMarkAndTheEnd()
+        {
+            TestGame.BootLobby();
+            StartStageFromTheList(1);
+
+            var result = PlayStage(i => i != 4);
+
+            // stage 1: goals 23, 41, 59 of 90 points; the third goal's mark stands at 0.857 of the gauge
+            Assert.Equal("80", result.meScore.text);
+            Assert.Equal(0.857 + 0.143 * (80 - 59) / (90 - 59), result.stageGoal.goalGauge.fillAmount, 3);
+            TestGame.NoExceptions();
+        }
+
+        [Fact]
         public void WithoutPlayPointsTheBuyBoxSellsPointsForGold()
         {
             TestGame.BootLobby(user => { user.stagePlay.playPoint = 0; user.info.Gold = 350; });

@@ -276,6 +276,9 @@ public class UIEquipInGame : UIView
 						{
 							m_ItemChanged = true;
 
+							statPower.text = user.inventory.GetPower().ToString();
+							statSpin.text = user.inventory.GetSpin().ToString();
+							statUtil.text = Mathf.FloorToInt(user.inventory.GetGoldUp() * 100.0f) + " %";
 							UpdateView(m_CurCategory);
 							SingletonMonoBehaviour<AppManager>.Instance.SaveLocalData();
 

@@ -37,7 +37,7 @@ public class UISinglePin100PlayGoal : MonoBehaviour
         }
         else
         {
-            goalGauge.fillAmount = (totalScore * 0.921f) + (0.079f / Mathf.Clamp(totalScore - pin100Table.goal3, 0, 20));
+            goalGauge.fillAmount = 0.921f + (0.079f * Mathf.Clamp(totalScore - pin100Table.goal3, 0, 20) / 20);
         }
 
         if (totalScore >= pin100Table.goal1)

@@ -175,6 +175,7 @@ public class UISinglePin100Result : UIView
             SingletonMonoBehaviour<AppManager>.Instance.SaveLocalData();
             SingletonMonoBehaviour<UIViewManager>.Instance.Top.SetGold(user.info.Gold, true);
             ShowCheckButton();
+            ShowAds();
         }
         else
         {

@@ -68,6 +68,7 @@ public class UISinglePlayScore : MonoBehaviour
             }
         }
 
+        m_OldScore = 0;
         if(m_TotalScore != null)
             m_TotalScore.text = "0";
 

@@ -84,7 +84,7 @@ public class UISingleResultScore : MonoBehaviour
                 m_Frames[i].DetailScore[j].text = score.Frames[i].Scores[j].ToString();
             }
 
-            if (score.Frames[i].FinalScore != 0)
+            if (score.Frames[i].IsRecord)
             {
                 m_Frames[i].Score.text = score.Frames[i].FinalScore.ToString();
             }

@@ -231,7 +231,7 @@ public class UITop : MonoBehaviour
             }
             SetExp(user.info.Exp, level.NeedExp, isAnimPlay, isLevelUp);
         }
-        SetLevel(user.info.Level);
+        SetLevel(user.info.Level, isAnimPlay);
 
         SingletonMonoBehaviour<ResourceManager>.Instance.RequestUserImage(m_UserImage, user.info.Image);
         m_Flag.sprite = SingletonMonoBehaviour<ResourceManager>.Instance.GetFlag(user.info.Country);

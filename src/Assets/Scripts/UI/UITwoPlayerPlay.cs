@@ -14,6 +14,7 @@ public class UITwoPlayerPlay : UIView
 
     UIGameTimer m_MeTimer;
     UIGameTimer m_OpponetTimer;
+    Coroutine m_ToastTop;
 
     public override void ShowView()
     {
@@ -119,7 +120,9 @@ public class UITwoPlayerPlay : UIView
 
     public void ShowToastTop(string message)
     {
-        SingletonMonoBehaviour<UIViewManager>.Instance.StartCoroutine(CoShowToastTop(message));
+        if (m_ToastTop != null)
+            SingletonMonoBehaviour<UIViewManager>.Instance.StopCoroutine(m_ToastTop);
+        m_ToastTop = SingletonMonoBehaviour<UIViewManager>.Instance.StartCoroutine(CoShowToastTop(message));
     }
 
     IEnumerator CoShowToastTop(string message)

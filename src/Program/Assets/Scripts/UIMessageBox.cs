@@ -94,7 +94,7 @@ public class UIMessageBox : UIView
                         {
                             if (goldProduct.goldProductTable.receiveType1 == ItemType.Gold)
                             {
-                                int rewardCount = UnityEngine.Random.Range(goldProduct.goldProductTable.minCount1, goldProduct.goldProductTable.maxCount1);
+                                int rewardCount = UnityEngine.Random.Range(goldProduct.goldProductTable.minCount1, goldProduct.goldProductTable.maxCount1 + 1);
 
                                 user.info.Gold += rewardCount;
 
@@ -119,7 +119,7 @@ public class UIMessageBox : UIView
             }
             else
             {
-                int rewardCount = UnityEngine.Random.Range(goldProduct.goldProductTable.minCount1, goldProduct.goldProductTable.maxCount1);
+                int rewardCount = UnityEngine.Random.Range(goldProduct.goldProductTable.minCount1, goldProduct.goldProductTable.maxCount1 + 1);
 
                 user.info.Gold += rewardCount;
 

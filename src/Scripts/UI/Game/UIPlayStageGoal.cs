@@ -61,7 +61,7 @@ public class UIPlayStageGoal : MonoBehaviour
         }
         else
         {
-            float denominator = maxScore - totalScore;
+            float denominator = maxScore - m_GoalScore3;
             if (denominator < 0)
                 denominator = 0.0f;
             goalGauge.fillAmount = ratio3 + (( 1.0f - ratio3) * (totalScore - m_GoalScore3)) / denominator;

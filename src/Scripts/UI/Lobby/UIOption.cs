@@ -43,6 +43,7 @@ public class UIOption : UIView
 
 		if (user.history.saveDate.Year >= 2018)
 		{
+			saveDate.gameObject.SetActive(true);
 			saveDate.text = UtilLocal.Get(252, user.history.saveDate.Month, user.history.saveDate.Day);
 		}
 		else

@@ -178,6 +178,7 @@ public class UIProfile : UIView
 
 	public void OnFacebookLogin()
 	{
+		FacebookManager.Instance.OnLoginIn = OnLoginIn;
 		FacebookManager.Instance.Login();
 	}
 

@@ -329,11 +329,11 @@ public class UIShop : UIView
 								int count = 0;
 								if (m_GetGoldCount == 0)
 								{
-									count = UnityEngine.Random.Range(goldProduct.goldProductTable.maxCount1 - 200, goldProduct.goldProductTable.maxCount1);
+									count = UnityEngine.Random.Range(goldProduct.goldProductTable.maxCount1 - 200, goldProduct.goldProductTable.maxCount1 + 1);
 								}
 								else
 								{
-									count = UnityEngine.Random.Range(goldProduct.goldProductTable.minCount1, goldProduct.goldProductTable.maxCount1);
+									count = UnityEngine.Random.Range(goldProduct.goldProductTable.minCount1, goldProduct.goldProductTable.maxCount1 + 1);
 								}
 
 								user.info.Gold += count;
@@ -352,11 +352,11 @@ public class UIShop : UIView
 					int count = 0;
 					if (m_GetGoldCount == 0)
 					{
-						count = UnityEngine.Random.Range(goldProduct.goldProductTable.maxCount1 - 200, goldProduct.goldProductTable.maxCount1);
+						count = UnityEngine.Random.Range(goldProduct.goldProductTable.maxCount1 - 200, goldProduct.goldProductTable.maxCount1 + 1);
 					}
 					else
 					{
-						count = UnityEngine.Random.Range(goldProduct.goldProductTable.minCount1, goldProduct.goldProductTable.maxCount1);
+						count = UnityEngine.Random.Range(goldProduct.goldProductTable.minCount1, goldProduct.goldProductTable.maxCount1 + 1);
 					}
 
 					user.info.Gold += count;

@@ -13,6 +13,7 @@ public class UIMultiPlay : UIView
     public GameObject itemChange;
     UIGameTimer m_MeTimer;
     UIGameTimer m_OpponetTimer;
+    Coroutine m_ToastTop;
 
     public Action OnItemChanged;
     public Action OnCancecl;
@@ -136,7 +137,9 @@ public class UIMultiPlay : UIView
 
     public void ShowToastTop(string message)
     {
-        SingletonMonoBehaviour<UIViewManager>.Instance.StartCoroutine(CoShowToastTop(message));
+        if (m_ToastTop != null)
+            SingletonMonoBehaviour<UIViewManager>.Instance.StopCoroutine(m_ToastTop);
+        m_ToastTop = SingletonMonoBehaviour<UIViewManager>.Instance.StartCoroutine(CoShowToastTop(message));
     }
     System.Collections.IEnumerator CoShowToastTop(string message)
     {

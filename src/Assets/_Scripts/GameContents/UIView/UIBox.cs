@@ -62,8 +62,8 @@ public class UIBoxOpen : UIView
         if (runner == null)
         {
             runner = gameObject.AddComponent<StateMachineRunner>();
-            m_Fsm = runner.Initialize<State>(this);
         }
+        m_Fsm = runner.Initialize<State>(this);
 
         m_ResultItemPool = PoolContainer.CreatePool("ResultItem", gameObject, resultPrefab, transform, 10);
 

@@ -44,6 +44,7 @@ public class UIIntro : UIView
     public void OnFacebookLogin()
     {
         UIViewManager.Instance.ShowLoading();
+        FacebookManager.Instance.OnLoginIn = OnLoginIn;
         FacebookManager.Instance.Login();
     }
 

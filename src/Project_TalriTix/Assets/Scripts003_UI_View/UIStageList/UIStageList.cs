@@ -52,11 +52,11 @@ public class UIStageList : UIView
 
             if (progressIndex < maxIndex)
             {
-                fog.localPosition = new Vector3(fog.position.x, (progressIndex + 1) * 330, fog.position.z);
+                fog.localPosition = new Vector3(fog.localPosition.x, (progressIndex + 1) * 330, fog.localPosition.z);
             }
             else
             {
-                fog.localPosition = new Vector3(fog.position.x, (progressIndex + 1) * 330 + 200, fog.position.z);
+                fog.localPosition = new Vector3(fog.localPosition.x, (progressIndex + 1) * 330 + 200, fog.localPosition.z);
             }
 
             int maxPosValue = Mathf.CeilToInt((stageMax + 1) / 3f);

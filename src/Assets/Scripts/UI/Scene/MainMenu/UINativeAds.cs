@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using GoogleMobileAds.Api;
@@ -20,6 +21,7 @@ public class UINativeAds : MonoBehaviour
 
     private const float RequetInterval = 8.0f;
     private float m_ElapsedTime;
+    private List<Sprite> m_Sprites = new List<Sprite>();     // 광고 응답으로 만든 스프라이트.
 
     private void Start()
     {
@@ -58,6 +60,12 @@ public class UINativeAds : MonoBehaviour
             {
                 normalRoot.SetActive(false);
                 nativeAdsRoot.SetActive(true);
+
+                for (int i = 0; i < m_Sprites.Count; ++i)
+                {
+                    Destroy(m_Sprites[i]);
+                }
+                m_Sprites.Clear();
 
                 adChoicesLogo.sprite = GetSprite(nativeAd.GetAdChoicesLogoTexture());
                 nativeAd.RegisterAdChoicesLogoGameObject(adChoicesLogo.gameObject);
@@ -113,6 +121,7 @@ public class UINativeAds : MonoBehaviour
     {
         Rect rect = new Rect(0.0f, 0.0f, texture.width, texture.height);
         Sprite sprite = Sprite.Create(texture, rect, new Vector2(0.5f, 0.5f));
+        m_Sprites.Add(sprite);
         return sprite;
     }
 

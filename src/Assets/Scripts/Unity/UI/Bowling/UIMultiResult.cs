@@ -157,7 +157,8 @@ public class UIMultiResult : UIView, IConnectionCallbacks
             history.multi.draw++;
             history.multi.winStreak = 0;
         }
-        history.multi.averageScore = (history.multi.averageScore + meScore.TotalScore) / 2;
+        long playCount = history.multi.win + history.multi.lose + history.multi.draw;
+        history.multi.averageScore = (history.multi.averageScore * (playCount - 1) + meScore.TotalScore) / playCount;
 
         var tableMGR = SingletonMonoBehaviour<TableManager>.Instance;
         var myLevel = tableMGR.GetLevel(user.info.Level);

@@ -119,6 +119,7 @@ public class UIRoulettePan : MonoBehaviour
     /// </summary>
     private void makeGroupByItemId()
     {
+        m_groupByItemId.Clear();
         for (int i = 0; i < m_items.Count; ++i)
         {
             var item = m_items[i];
@@ -177,7 +178,7 @@ public class UIRoulettePan : MonoBehaviour
             var t = elapsedTime / m_options.readyTime;
             var animationX = m_readyAnimationCurve.Evaluate(t);
 
-            var spinV = m_options.spinV * animationX;         // 회전 속도.
+            var spinV = m_options.spinV * Time.deltaTime * animationX;         // 회전 속도.
             z += spinV;
 
             if (360f <= z)
@@ -297,7 +298,7 @@ public class UIRoulettePan : MonoBehaviour
         if (0f > itemAngle)
             itemAngle += 360f;
 
-        var spinCount = Random.Range(m_options.minSpinCount, m_options.maxSpinCount);
+        var spinCount = Random.Range(m_options.minSpinCount, m_options.maxSpinCount + 1);
         var angle = spinCount * 360f;
         angle += itemAngle;
         angle += m_arrowAngle;
