@@ -132,10 +132,10 @@ namespace Start
             var item = Scenes.FindField(component, fieldName).GetValue(component);
             if (index >= 0)
                 item = ((IEnumerable)item).Cast<object>().ElementAt(index);
-            var field = item.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            var field = item?.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .FirstOrDefault(f => f.FieldType == typeof(Button));
-            var button = item as Selectable ?? (field != null ? (Button)field.GetValue(item) : ((Component)item).GetComponent<Button>());
-            if (!button.gameObject.activeInHierarchy || !button.interactable)
+            var button = item as Selectable ?? (field != null ? (Button)field.GetValue(item) : ((Component)item)?.GetComponent<Button>());
+            if (button == null || !button.gameObject.activeInHierarchy || !button.interactable)
             {
                 m_Out.WriteLine("the button of " + target + (index >= 0 ? " " + index : "") + " is not available");
                 return false;

@@ -200,5 +200,17 @@ namespace Bowling.Tests
             Assert.False(AppManager.Instance.ShowNoticeMulti(() => { }));
             TestGame.NoExceptions();
         }
+
+        [Fact]
+        public void OnceTheReviewWasAskedEachWonGameShowsAnInterstitial()
+        {
+            TestGame.BootLobby(user => user.history.showReview = true);
+            int shown = 0;
+            UnityEngine.Debug.Output = line => shown += line.StartsWith("GoogleMobileAds: interstitial") ? 1 : 0;
+            GameManager.Instance.GameResultEnd(true);
+            GameManager.Instance.GameResultEnd(true);
+            Assert.Equal(2, shown);
+            TestGame.NoExceptions();
+        }
     }
 }

@@ -22,6 +22,22 @@ namespace Bowling.Tests
         }
 
         [Fact]
+        public void AnUnreadableSaveStartsOverAsAFirstUser()
+        {
+            foreach (string saved in new[] { "not a save", UtilCryption.Encrypt("{") })
+            {
+                string folder = TestGame.NewDataFolder();
+                File.WriteAllText(Path.Combine(folder, "zzzz_False.txt"), saved);
+                TestGame.Boot();
+
+                Assert.Equal(1000, TestGame.User.info.Gold);
+                Assert.Equal(1000, TestGame.SavedUser().info.Gold);
+                Assert.NotEmpty(TestGame.User.shop.Boxes);
+                TestGame.NoExceptions();
+            }
+        }
+
+        [Fact]
         public void SecondStartLoadsTheSavedUserIntoTheLobby()
         {
             TestGame.BootLobby();

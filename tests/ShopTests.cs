@@ -17,7 +17,7 @@ namespace Bowling.Tests
         static int Pieces() { return TestGame.User.inventory.Items.Sum(x => x.Piece); }
 
         [Fact]
-        public void FreeGoldRestartsItsTimerAndTheAdGivesGoldWhileItRuns()
+        public void FreeGoldRestartsItsTimerAndEachAdGivesGoldWhileItRuns()
         {
             TestGame.BootLobby();
             OpenShop();
@@ -32,6 +32,10 @@ namespace Bowling.Tests
             TestGame.Press("UIShop.OnGoldClick", "1");
             Assert.InRange(TestGame.User.info.Gold - 1000 - free, 100, 299);
             Assert.Equal(lockTime, product.lockTime);
+
+            long gold = TestGame.User.info.Gold;
+            TestGame.Press("UIShop.OnGoldClick", "1");
+            Assert.InRange(TestGame.User.info.Gold - gold, 100, 299);
             TestGame.NoExceptions();
         }
 

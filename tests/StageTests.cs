@@ -155,7 +155,7 @@ namespace Bowling.Tests
         }
 
         [Fact]
-        public void ALockedStageDoesNotTapAndABadArgumentIsOneLine()
+        public void ALockedStageDoesNotTapAndABadTapIsOneLine()
         {
             TestGame.BootLobby();
             TestGame.Press("UILobby.OnStageClick");
@@ -165,6 +165,12 @@ namespace Bowling.Tests
             var output = new System.IO.StringWriter();
             new Start.GameHost(output).Execute("tap UIStageList.stages 10");
             Assert.Equal("bad argument in: tap UIStageList.stages 10", output.ToString().Trim());
+
+            output.GetStringBuilder().Clear();
+            new Start.GameHost(output).Execute("tap UITop.m_UserName");
+            new Start.GameHost(output).Execute("tap UITop.m_GoldTweener");
+            Assert.Equal(new[] { "the button of UITop.m_UserName is not available", "the button of UITop.m_GoldTweener is not available" },
+                output.ToString().Trim().Split(Environment.NewLine));
             TestGame.NoExceptions();
         }
 

@@ -280,7 +280,7 @@ public class RankingDataManager : SingletonMonoBehaviour<RankingDataManager>
 
     public DateTime GetResetDate()
     {
-        DateTime today = DateTime.Now;
+        DateTime today = DateTime.Now.AddHours(-19);
 
         DayOfWeek firstDayOfWeek = DayOfWeek.Monday;
 

@@ -1,7 +1,8 @@
 // Stand-in for GoogleMobileAds.Api.RewardedAd and InterstitialAd (Google Mobile Ads plugin v6, classic API; ads
 // are not rebuilt): they load at once (OnAdLoaded raised by LoadAd) and, when shown, open and close at once,
-// a rewarded ad granting its reward (1 "coins") in between, as test ad units do; then they must be loaded
-// again. Events are raised synchronously on the calling thread.
+// a rewarded ad granting its reward (1 "coins") in between, as test ad units do. Each is a one-time-use
+// object, as in the plugin: once shown it loads no more, and a new one must be made for the next ad. Events
+// are raised synchronously on the calling thread.
 using System;
 using UnityEngine;
 
@@ -11,6 +12,7 @@ namespace GoogleMobileAds.Api
     {
         readonly string m_AdUnitId;
         bool m_Loaded;
+        bool m_Shown;
 
         public RewardedAd(string adUnitId) { m_AdUnitId = adUnitId; }
 
@@ -21,6 +23,8 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
+            if (m_Shown)
+                return;
             m_Loaded = true;
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
@@ -35,6 +39,7 @@ namespace GoogleMobileAds.Api
                 return;
             }
             m_Loaded = false;
+            m_Shown = true;
             Debug.Log("GoogleMobileAds: rewarded ad " + m_AdUnitId + " shown");
             OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnUserEarnedReward?.Invoke(this, new Reward { Type = "coins", Amount = 1 });
@@ -46,7 +51,7 @@ namespace GoogleMobileAds.Api
     {
         readonly string m_AdUnitId;
         bool m_Loaded;
-        bool m_Destroyed;
+        bool m_Shown;
 
         public InterstitialAd(string adUnitId) { m_AdUnitId = adUnitId; }
 
@@ -55,7 +60,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            if (m_Destroyed)
+            if (m_Shown)
                 return;
             m_Loaded = true;
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
@@ -71,6 +76,7 @@ namespace GoogleMobileAds.Api
                 return;
             }
             m_Loaded = false;
+            m_Shown = true;
             Debug.Log("GoogleMobileAds: interstitial ad " + m_AdUnitId + " shown");
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }

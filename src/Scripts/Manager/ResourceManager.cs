@@ -275,9 +275,9 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
 
             if (string.IsNullOrEmpty(www.error))
             {
-                if( target != null && www.texture != null )
+                Texture2D texture = target != null ? www.texture : null;
+                if( texture != null )
                 {
-                    Texture2D texture = www.texture;
                     Rect rec = new Rect( 0.0f, 0.0f, texture.width, texture.height );
                     Sprite profile = Sprite.Create( texture , rec, new Vector2(0.5f, 0.5f) );
                     target.sprite = profile;
@@ -290,6 +290,7 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
                     target.sprite = m_UserDefault;
                 }
             }
+            www.Dispose();
         }
         else
         {

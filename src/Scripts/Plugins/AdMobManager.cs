@@ -28,7 +28,7 @@ public class AdMobManager : SingletonMonoBehaviour<AdMobManager>
         m_RewardedAd.LoadAd(new AdRequest.Builder().Build());
 
         m_InterstitialAd = new InterstitialAd(interstitialId);
-        m_InterstitialAd.OnAdClosed += (sender, args) => m_InterstitialAd.LoadAd(new AdRequest.Builder().Build());
+        m_InterstitialAd.OnAdClosed += (sender, args) => OnInterstitialClosed();
         m_InterstitialAd.LoadAd(new AdRequest.Builder().Build());
     }
 
@@ -48,6 +48,10 @@ public class AdMobManager : SingletonMonoBehaviour<AdMobManager>
 
     void OnRewardVideoClosed()
     {
+        // 보상형 광고는 일회용: 새로 만들어 로드한다.
+        m_RewardedAd = new RewardedAd(rewardVideoId);
+        m_RewardedAd.OnUserEarnedReward += (sender, reward) => { m_IsRewarded = true; };
+        m_RewardedAd.OnAdClosed += (sender, args) => OnRewardVideoClosed();
         m_RewardedAd.LoadAd(new AdRequest.Builder().Build());
 
         var callback = m_RewardCallback;
@@ -65,6 +69,14 @@ public class AdMobManager : SingletonMonoBehaviour<AdMobManager>
     {
         if (m_InterstitialAd != null && m_InterstitialAd.IsLoaded())
             m_InterstitialAd.Show();
+    }
+
+    void OnInterstitialClosed()
+    {
+        // 전면 광고도 일회용: 새로 만들어 로드한다.
+        m_InterstitialAd = new InterstitialAd(interstitialId);
+        m_InterstitialAd.OnAdClosed += (sender, args) => OnInterstitialClosed();
+        m_InterstitialAd.LoadAd(new AdRequest.Builder().Build());
     }
 
     public void RequestNativeAd(Action<string, NativeAd> callback)

@@ -84,7 +84,7 @@ public class GooglePlayManager : SingletonMonoBehaviour<GooglePlayManager> {
 						}
 					} else {
 						if(callback != null) {
-							callback(openStatus, string.Empty);
+							callback(readStatus, string.Empty);
 						}
 					}
 				});

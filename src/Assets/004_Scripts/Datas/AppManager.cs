@@ -328,7 +328,7 @@ public class AppManager : SingletonMonoBehaviour<AppManager>
         }
         catch (Exception)
         {
-
+            CreateFirstUser();
         }
     }
 

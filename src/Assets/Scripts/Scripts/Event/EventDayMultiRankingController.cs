@@ -199,9 +199,17 @@ public class EventDayMultiRankingController : MonoBehaviour
 
     private async void RequestServerTime(Action<bool, long> callback)
     {
-        await this.m_dbref.Child("ts").SetValueAsync(ServerValue.Timestamp);
-        DataSnapshot dataSnapshot = await this.m_dbref.Child("ts").GetValueAsync();
-        if (dataSnapshot.Value == null)
+        DataSnapshot dataSnapshot;
+        try
+        {
+            await this.m_dbref.Child("ts").SetValueAsync(ServerValue.Timestamp);
+            dataSnapshot = await this.m_dbref.Child("ts").GetValueAsync();
+        }
+        catch (Exception)
+        {
+            dataSnapshot = null;
+        }
+        if (dataSnapshot == null || dataSnapshot.Value == null)
         {
             if (callback != null)
             {
