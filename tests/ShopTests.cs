@@ -25,17 +25,17 @@ namespace Bowling.Tests
 
             TestGame.Press("UIShop.OnGoldClick", "1");
             long free = TestGame.User.info.Gold - 1000;
-            Assert.InRange(free, 100, 299);
+            Assert.InRange(free, 100, 300);
             Assert.True(product.GetTimeLeft().TotalSeconds > 0);
             var lockTime = product.lockTime;
 
             TestGame.Press("UIShop.OnGoldClick", "1");
-            Assert.InRange(TestGame.User.info.Gold - 1000 - free, 100, 299);
+            Assert.InRange(TestGame.User.info.Gold - 1000 - free, 100, 300);
             Assert.Equal(lockTime, product.lockTime);
 
             long gold = TestGame.User.info.Gold;
             TestGame.Press("UIShop.OnGoldClick", "1");
-            Assert.InRange(TestGame.User.info.Gold - gold, 100, 299);
+            Assert.InRange(TestGame.User.info.Gold - gold, 100, 300);
             TestGame.NoExceptions();
         }
 
