@@ -127,7 +127,7 @@ public class MultiPin10BotController : BaseGameController
         {
             if (m_Pins[i] != null)
             {
-                Destroy(m_Pins[i]);
+                Destroy(m_Pins[i].gameObject);
                 m_Pins[i] = null;
             }
         }
@@ -331,6 +331,8 @@ public class MultiPin10BotController : BaseGameController
         if (m_Fsm.State == State.UserInput)
         {
             ItemChange();
+            m_CameraController.Init(m_BallController.transform);
+            InitInput(m_BallController.transform.position.y);
         }
     }
 
@@ -735,11 +737,11 @@ public class MultiPin10BotController : BaseGameController
         User user = SingletonMonoBehaviour<AppManager>.Instance.User;
         History history = user.history;
 
-        if (knockDown == BowlingScore.KnockDown.Spare)
+        if (m_TurnPlayer.IsMe && knockDown == BowlingScore.KnockDown.Spare)
         {
             history.multi.spareCount += 1;
         }
-        else if (knockDown >= BowlingScore.KnockDown.Strike_Four && knockDown <= BowlingScore.KnockDown.Strike_Double)
+        else if (m_TurnPlayer.IsMe && knockDown >= BowlingScore.KnockDown.Strike_Four && knockDown <= BowlingScore.KnockDown.Strike_Double)
         {
             history.multi.strikeCount += 1;
         }

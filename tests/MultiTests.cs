@@ -49,6 +49,8 @@ namespace Bowling.Tests
             Assert.Equal(1100, TestGame.User.info.Gold);
             Assert.Equal(150, TestGame.User.info.Exp);
             Assert.Equal(1, TestGame.User.history.multi.win);
+            // the player's perfect game counts its seven strikes (three in the last frame), the bot's count none
+            Assert.Equal(7, TestGame.User.history.multi.strikeCount);
             TestGame.NoExceptions();
         }
 
@@ -84,6 +86,9 @@ namespace Bowling.Tests
             TestGame.BootLobby(user => user.info.Level = 2);
             StartRoom(0);
             TestGame.Wait(1);
+            // alone in the room before any turn is set: the turn query answers the local player
+            Assert.NotNull(Photon.Pun.PhotonNetwork.CurrentRoom);
+            Assert.Equal(Photon.Pun.PhotonNetwork.LocalPlayer.ActorNumber, UnityEngine.Object.FindObjectOfType<MultiTurnManager>().GetTurnPlayer());
             TestGame.Press("UIMultiStart.OnCancelClick");
             TestGame.Wait(1);
             Assert.IsType<UIMultiRooms>(TestGame.Front);

@@ -102,7 +102,7 @@ public class BaseGameController : MonoBehaviour
                 m_Fsm.State == State.SpawnPin || m_Fsm.State == State.Rolling ||
                 m_Fsm.State == State.CalcScore || m_Fsm.State == State.TurnStart ||
                 m_Fsm.State == State.FrameStart || m_Fsm.State == State.RollFinish ||
-                m_Fsm.State == State.TurnStart)
+                m_Fsm.State == State.TurnFinish)
             {
                 return true;
             }

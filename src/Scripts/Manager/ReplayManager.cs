@@ -239,6 +239,7 @@ public class ReplayManager : SingletonMonoBehaviour<ReplayManager>
         m_CurTurnData = turnData;
 
         m_RecordElapsedTime = 0;
+        m_SaveElapsedTime = 0;
         
         m_RecordInfos.Clear();
         

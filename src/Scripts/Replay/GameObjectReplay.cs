@@ -39,7 +39,7 @@ public class GameObjectReplay : MonoBehaviour {
 			yield return null;
 		}
 
-		time = m_StartTime - startTime;
+		time = startTime - m_StartTime;
 		while(Playback(time)) {
 			yield return null;
 			if(m_AnimData.Events.Count > 0) {

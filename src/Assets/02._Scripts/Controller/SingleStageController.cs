@@ -24,7 +24,7 @@ public class SingleStageController : BaseGameController
 	{
 		for (int i = 0; i < m_Pins.Count; i++) {
 			if (m_Pins [i] != null) {
-				Destroy (m_Pins [i]);
+				Destroy (m_Pins [i].gameObject);
 				m_Pins [i] = null;
 			}
 		}

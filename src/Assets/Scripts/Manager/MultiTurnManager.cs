@@ -120,7 +120,7 @@ public class MultiTurnManager : MonoBehaviourPunCallbacks, IOnEventCallback
 
     public int GetTurnPlayer()
     {
-        if (PhotonNetwork.CurrentRoom == null || PhotonNetwork.CurrentRoom.CustomProperties == null)
+        if (PhotonNetwork.CurrentRoom == null || PhotonNetwork.CurrentRoom.CustomProperties == null || !PhotonNetwork.CurrentRoom.CustomProperties.ContainsKey(Setting.CurTurnPlayer))
             return PhotonNetwork.LocalPlayer.ActorNumber;
 
         return (int)PhotonNetwork.CurrentRoom.CustomProperties[Setting.CurTurnPlayer];

@@ -80,7 +80,7 @@ public class SingleTwoPlayerController : BaseGameController
         {
             if (m_Pins[i] != null)
             {
-                Destroy(m_Pins[i]);
+                Destroy(m_Pins[i].gameObject);
                 m_Pins[i] = null;
             }
         }

@@ -19,7 +19,7 @@ public class SinglePin100Controller : BaseGameController
 		{
 			if (m_Pins[i] != null)
 			{
-				Destroy(m_Pins[i]);
+				Destroy(m_Pins[i].gameObject);
 				m_Pins[i] = null;
 			}
 		}

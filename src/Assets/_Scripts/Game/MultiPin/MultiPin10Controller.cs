@@ -298,6 +298,8 @@ public class MultiPin10Controller : BaseGameController
         if (m_Fsm.State == State.UserInput)
         {
             ChangeMeItem(inventory.ItemSlots);
+            m_CameraController.Init(m_BallController.transform);
+            InitInput(m_BallController.transform.position.y);
             m_MultiTurnManager.SendC_SlotInfo(inventory.ItemSlots);
         }
     }
@@ -628,7 +630,7 @@ public class MultiPin10Controller : BaseGameController
                 BowlingScore opponetScore = new BowlingScore();
                 multiResult.SetResultForceWin(m_MeScore, opponetScore, opponet, m_MultiTable);
 
-                UtilAnalytics.MultiWin(m_MultiTable.id, opponetScore.TotalScore, opponetScore.TotalScore);
+                UtilAnalytics.MultiWin(m_MultiTable.id, m_MeScore.TotalScore, opponetScore.TotalScore);
             }
         }
         yield return null;
