@@ -50,6 +50,8 @@ namespace Bowling.Tests
             Assert.Equal(150, TestGame.User.info.Exp);
             Assert.Equal(1, TestGame.User.history.multi.win);
             Assert.Equal((3 * 100 + 150) / 4, TestGame.User.history.multi.averageScore);
+            // the player's perfect game counts its seven strikes (three in the last frame), the bot's count none
+            Assert.Equal(7, TestGame.User.history.multi.strikeCount);
             TestGame.NoExceptions();
         }
 
@@ -85,6 +87,9 @@ namespace Bowling.Tests
             TestGame.BootLobby(user => user.info.Level = 2);
             StartRoom(0);
             TestGame.Wait(1);
+            // alone in the room before any turn is set: the turn query answers the local player
+            Assert.NotNull(Photon.Pun.PhotonNetwork.CurrentRoom);
+            Assert.Equal(Photon.Pun.PhotonNetwork.LocalPlayer.ActorNumber, UnityEngine.Object.FindObjectOfType<MultiTurnManager>().GetTurnPlayer());
             TestGame.Press("UIMultiStart.OnCancelClick");
             TestGame.Wait(1);
             Assert.IsType<UIMultiRooms>(TestGame.Front);
