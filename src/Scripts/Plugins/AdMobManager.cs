@@ -22,13 +22,23 @@ public class AdMobManager : SingletonMonoBehaviour<AdMobManager>
     {
         MobileAds.Initialize((status) => { });
 
+        LoadRewardedAd();
+        LoadInterstitialAd();
+    }
+
+    // 보상형, 전면 광고는 일회용: 보여 준 뒤에는 새로 만들어 로드한다.
+    void LoadRewardedAd()
+    {
         m_RewardedAd = new RewardedAd(rewardVideoId);
         m_RewardedAd.OnUserEarnedReward += (sender, reward) => { m_IsRewarded = true; };
         m_RewardedAd.OnAdClosed += (sender, args) => OnRewardVideoClosed();
         m_RewardedAd.LoadAd(new AdRequest.Builder().Build());
+    }
 
+    void LoadInterstitialAd()
+    {
         m_InterstitialAd = new InterstitialAd(interstitialId);
-        m_InterstitialAd.OnAdClosed += (sender, args) => OnInterstitialClosed();
+        m_InterstitialAd.OnAdClosed += (sender, args) => LoadInterstitialAd();
         m_InterstitialAd.LoadAd(new AdRequest.Builder().Build());
     }
 
@@ -48,11 +58,7 @@ public class AdMobManager : SingletonMonoBehaviour<AdMobManager>
 
     void OnRewardVideoClosed()
     {
-        // 보상형 광고는 일회용: 새로 만들어 로드한다.
-        m_RewardedAd = new RewardedAd(rewardVideoId);
-        m_RewardedAd.OnUserEarnedReward += (sender, reward) => { m_IsRewarded = true; };
-        m_RewardedAd.OnAdClosed += (sender, args) => OnRewardVideoClosed();
-        m_RewardedAd.LoadAd(new AdRequest.Builder().Build());
+        LoadRewardedAd();
 
         var callback = m_RewardCallback;
         m_RewardCallback = null;
@@ -69,14 +75,6 @@ public class AdMobManager : SingletonMonoBehaviour<AdMobManager>
     {
         if (m_InterstitialAd != null && m_InterstitialAd.IsLoaded())
             m_InterstitialAd.Show();
-    }
-
-    void OnInterstitialClosed()
-    {
-        // 전면 광고도 일회용: 새로 만들어 로드한다.
-        m_InterstitialAd = new InterstitialAd(interstitialId);
-        m_InterstitialAd.OnAdClosed += (sender, args) => OnInterstitialClosed();
-        m_InterstitialAd.LoadAd(new AdRequest.Builder().Build());
     }
 
     public void RequestNativeAd(Action<string, NativeAd> callback)
