@@ -129,7 +129,7 @@ public class ItemInventory
             }
         }
 
-        items.Sort(ComapreUnOwn);
+        items.Sort(CompareUnOwn);
 
         return items;
     }
@@ -288,15 +288,15 @@ public class ItemInventory
         return items;
     }
 
-    public List<Item> GetItemsUnComplete(params ItemQuality[] qualties)
+    public List<Item> GetItemsUnComplete(params ItemQuality[] qualities)
     {
         List<Item> items = new List<Item>();
 
         for (int i = 0; i < m_Items.Count; i++)
         {
-            for (int j = 0; j < qualties.Length; j++)
+            for (int j = 0; j < qualities.Length; j++)
             {
-                if (m_Items[i].Piece < m_Items[i].ItemTable.Piece && m_Items[i].ItemTable.Quality == qualties[j] && m_Items[i].ItemTable.IsBox == YesOrNo.No)
+                if (m_Items[i].Piece < m_Items[i].ItemTable.Piece && m_Items[i].ItemTable.Quality == qualities[j] && m_Items[i].ItemTable.IsBox == YesOrNo.No)
                 {
                     items.Add(m_Items[i]);
                 }
@@ -321,7 +321,7 @@ public class ItemInventory
         return items;
     }
 
-    int ComapreUnOwn(ItemTable x, ItemTable y)
+    int CompareUnOwn(ItemTable x, ItemTable y)
     {
         float xGrade = (int)x.Quality;
         float yGrade = (int)y.Quality;

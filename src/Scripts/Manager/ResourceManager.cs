@@ -28,7 +28,7 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
         get { return this.m_PreLoadSprites; }
     }
     
-    public List<Sprite> BotSpirtes
+    public List<Sprite> BotSprites
     {
         set { this.m_BotSprites = value; }
         get { return this.m_BotSprites; }
@@ -320,7 +320,7 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
     
     #endregion
     
-    public void ForceDestory(GameObject go)
+    public void ForceDestroy(GameObject go)
     {
         Destroy(go);
     }

@@ -71,7 +71,7 @@ public class AdMobManager : SingletonMonoBehaviour<AdMobManager>
         UIViewManager.Instance.Common.ShowTextNotice(UtilLocal.Get(21));
     }
 
-    public void ShowInterstial()
+    public void ShowInterstitial()
     {
         if (m_InterstitialAd != null && m_InterstitialAd.IsLoaded())
             m_InterstitialAd.Show();

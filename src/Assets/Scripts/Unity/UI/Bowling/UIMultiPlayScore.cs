@@ -90,7 +90,7 @@ public class UIMultiPlayScore : MonoBehaviour
                 var child = m_RootFrames.transform.GetChild(i);
                 if (child != null)
                 {
-                    SingletonMonoBehaviour<ResourceManager>.Instance.ForceDestory(child.gameObject);
+                    SingletonMonoBehaviour<ResourceManager>.Instance.ForceDestroy(child.gameObject);
                 }
             }
 
