@@ -112,7 +112,7 @@ public class EventDayMultiRankingController : MonoBehaviour
             if (success)
             {
                 DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-                this.m_serverTime = epoch.AddMilliseconds((double)timeStamp);
+                this.m_serverTime = epoch.AddMilliseconds(timeStamp);
                 this.m_initServerTime = true;
                 this.RequestScoreInternal(callback);
             }
@@ -163,7 +163,7 @@ public class EventDayMultiRankingController : MonoBehaviour
                     {
                         if (preScore != this.m_userScores[i].score)
                         {
-                            ranking = (long)(i + 1);
+                            ranking = i + 1;
                         }
                         this.m_userScores[i].ranking = ranking;
                         preScore = this.m_userScores[i].score;
@@ -202,8 +202,8 @@ public class EventDayMultiRankingController : MonoBehaviour
         DataSnapshot dataSnapshot;
         try
         {
-            await this.m_dbref.Child("ts").SetValueAsync(ServerValue.Timestamp);
-            dataSnapshot = await this.m_dbref.Child("ts").GetValueAsync();
+            await this.m_dbref.Child(TimeStampPath).SetValueAsync(ServerValue.Timestamp);
+            dataSnapshot = await this.m_dbref.Child(TimeStampPath).GetValueAsync();
         }
         catch (Exception)
         {
@@ -229,7 +229,7 @@ public class EventDayMultiRankingController : MonoBehaviour
     {
         try
         {
-            DataSnapshot snap = await this.m_dbref.Child("evt_dm_backup_v1/scores").GetValueAsync();
+            DataSnapshot snap = await this.m_dbref.Child(ScoreDataBackupPath).GetValueAsync();
             this.m_backups.Clear();
             if (snap.Value != null)
             {
@@ -254,7 +254,7 @@ public class EventDayMultiRankingController : MonoBehaviour
                 {
                     if (preScore != this.m_backups[i].score)
                     {
-                        ranking = (long)(i + 1);
+                        ranking = i + 1;
                     }
                     this.m_backups[i].ranking = ranking;
                     if (this.m_backups[i].id == id)
@@ -295,13 +295,11 @@ public class EventDayMultiRankingController : MonoBehaviour
         {
             return -1L;
         }
-        long num = -1L;
         for (int i = 0; i < this.m_backups.Count; i++)
         {
             if (this.m_backups[i].id == id)
             {
-                num = this.m_backups[i].ranking;
-                return num;
+                return this.m_backups[i].ranking;
             }
         }
         return -1L;
@@ -309,19 +307,18 @@ public class EventDayMultiRankingController : MonoBehaviour
 
     public async void ReceiveReward(string id)
     {
-        DataSnapshot snap = await this.m_dbref.Child("evt_dm_backup_v1/scores").GetValueAsync();
+        DataSnapshot snap = await this.m_dbref.Child(ScoreDataBackupPath).GetValueAsync();
 
-        foreach (object obj in snap.Children)
+        foreach (DataSnapshot dataSnapshot in snap.Children)
         {
-            DataSnapshot dataSnapshot = (DataSnapshot)obj;
             if (dataSnapshot != null)
             {
-                string text = (string)dataSnapshot.Child("id").Value;
-                if (text != null)
+                string userId = (string)dataSnapshot.Child("id").Value;
+                if (userId != null)
                 {
-                    if ((text == id) && dataSnapshot.Child("recv").Value == null)
+                    if ((userId == id) && dataSnapshot.Child("recv").Value == null)
                     {
-                        await this.m_dbref.Child("evt_dm_backup_v1/scores").Child(dataSnapshot.Key).Child("recv")
+                        await this.m_dbref.Child(ScoreDataBackupPath).Child(dataSnapshot.Key).Child("recv")
                             .SetValueAsync(true);
                     }
                 }
@@ -345,7 +342,7 @@ public class EventDayMultiRankingController : MonoBehaviour
     private DateTime CreateCloseTime(long createdTimeStamp)
     {
         DateTime dateTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-        dateTime = dateTime.AddMilliseconds((double)createdTimeStamp);
+        dateTime = dateTime.AddMilliseconds(createdTimeStamp);
         this.m_closeTime = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, dateTime.Hour, 0, 0);
         this.m_closeTime = this.m_closeTime.AddHours(12.0);
         return this.m_closeTime;
@@ -356,7 +353,7 @@ public class EventDayMultiRankingController : MonoBehaviour
         return this.m_closeTime;
     }
 
-    public void AddScore(string id, string name, long level, string flag, string url, long score)
+    public void AddScore(string id, string name, long level, string country, string url, long score)
     {
         if (score == 0L)
         {
@@ -370,42 +367,42 @@ public class EventDayMultiRankingController : MonoBehaviour
         {
             return;
         }
-        UserScore userScore = new UserScore(id, name, level, flag, url, score, -1L);
+        UserScore userScore = new UserScore(id, name, level, country, url, score, -1L);
         this.AddScore(userScore);
     }
 
     public void AddScore(UserScore userScore)
     {
-        this.m_dbref.Child("evt_dm_v1/scores").RunTransaction(delegate (MutableData mutableData)
+        this.m_dbref.Child(ScoreDataPath).RunTransaction(delegate (MutableData mutableData)
         {
             List<object> list = mutableData.Value as List<object>;
             if (list == null)
             {
                 list = new List<object>();
             }
-            if (mutableData.ChildrenCount < 20L)
+            if (mutableData.ChildrenCount < MaxScores)
             {
-                object obj = null;
-                foreach (object obj2 in list)
+                object existing = null;
+                foreach (object entry in list)
                 {
-                    if (obj2 is Dictionary<string, object>)
+                    if (entry is Dictionary<string, object>)
                     {
-                        string b = (string)((Dictionary<string, object>)obj2)["id"];
-                        long num = (long)((Dictionary<string, object>)obj2)["score"];
-                        if (userScore.id == b)
+                        string entryId = (string)((Dictionary<string, object>)entry)["id"];
+                        long entryScore = (long)((Dictionary<string, object>)entry)["score"];
+                        if (userScore.id == entryId)
                         {
-                            obj = obj2;
+                            existing = entry;
                         }
                     }
                 }
-                if (obj != null)
+                if (existing != null)
                 {
-                    Dictionary<string, object> dictionary = (Dictionary<string, object>)obj;
-                    dictionary["score"] = userScore.score;
-                    dictionary["lv"] = userScore.lv;
-                    dictionary["date"] = ServerValue.Timestamp;
-                    dictionary["name"] = userScore.name;
-                    dictionary["url"] = userScore.url;
+                    Dictionary<string, object> existingEntry = (Dictionary<string, object>)existing;
+                    existingEntry["score"] = userScore.score;
+                    existingEntry["lv"] = userScore.lv;
+                    existingEntry["date"] = ServerValue.Timestamp;
+                    existingEntry["name"] = userScore.name;
+                    existingEntry["url"] = userScore.url;
                 }
                 else
                 {
@@ -444,32 +441,32 @@ public class EventDayMultiRankingController : MonoBehaviour
             }
             else
             {
-                object obj3 = null;
-                bool flag = false;
-                foreach (object obj4 in list)
+                object existing = null;
+                bool isHigherScore = false;
+                foreach (object entry in list)
                 {
-                    if (obj4 is Dictionary<string, object>)
+                    if (entry is Dictionary<string, object>)
                     {
-                        string b = (string)((Dictionary<string, object>)obj4)["id"];
-                        long num = (long)((Dictionary<string, object>)obj4)["score"];
-                        if (userScore.id == b)
+                        string entryId = (string)((Dictionary<string, object>)entry)["id"];
+                        long entryScore = (long)((Dictionary<string, object>)entry)["score"];
+                        if (userScore.id == entryId)
                         {
-                            obj3 = obj4;
-                            if (num < userScore.score)
+                            existing = entry;
+                            if (entryScore < userScore.score)
                             {
-                                flag = true;
+                                isHigherScore = true;
                             }
                         }
                     }
                 }
-                if (obj3 != null)
+                if (existing != null)
                 {
-                    if (flag)
+                    if (isHigherScore)
                     {
-                        Dictionary<string, object> dictionary2 = (Dictionary<string, object>)obj3;
-                        dictionary2["score"] = userScore.score;
-                        dictionary2["lv"] = userScore.lv;
-                        dictionary2["date"] = ServerValue.Timestamp;
+                        Dictionary<string, object> existingEntry = (Dictionary<string, object>)existing;
+                        existingEntry["score"] = userScore.score;
+                        existingEntry["lv"] = userScore.lv;
+                        existingEntry["date"] = ServerValue.Timestamp;
                     }
                     else
                     {
@@ -478,32 +475,32 @@ public class EventDayMultiRankingController : MonoBehaviour
                 }
                 else
                 {
-                    long num2 = 9223372036854775807L;
-                    object obj5 = null;
-                    foreach (object obj6 in list)
+                    long lowestScore = long.MaxValue;
+                    object lowest = null;
+                    foreach (object entry in list)
                     {
-                        if (obj6 is Dictionary<string, object>)
+                        if (entry is Dictionary<string, object>)
                         {
-                            long num3 = (long)((Dictionary<string, object>)obj6)["score"];
-                            if (num3 < num2)
+                            long entryScore = (long)((Dictionary<string, object>)entry)["score"];
+                            if (entryScore < lowestScore)
                             {
-                                num2 = num3;
-                                obj5 = obj6;
+                                lowestScore = entryScore;
+                                lowest = entry;
                             }
                         }
                     }
-                    if (num2 > userScore.score)
+                    if (lowestScore > userScore.score)
                     {
                         return TransactionResult.Abort();
                     }
-                    Dictionary<string, object> dictionary3 = (Dictionary<string, object>)obj5;
-                    dictionary3["id"] = userScore.id;
-                    dictionary3["name"] = userScore.name;
-                    dictionary3["lv"] = userScore.lv;
-                    dictionary3["co"] = userScore.country;
-                    dictionary3["url"] = userScore.url;
-                    dictionary3["score"] = userScore.score;
-                    dictionary3["date"] = ServerValue.Timestamp;
+                    Dictionary<string, object> lowestEntry = (Dictionary<string, object>)lowest;
+                    lowestEntry["id"] = userScore.id;
+                    lowestEntry["name"] = userScore.name;
+                    lowestEntry["lv"] = userScore.lv;
+                    lowestEntry["co"] = userScore.country;
+                    lowestEntry["url"] = userScore.url;
+                    lowestEntry["score"] = userScore.score;
+                    lowestEntry["date"] = ServerValue.Timestamp;
                 }
             }
             mutableData.Value = list;

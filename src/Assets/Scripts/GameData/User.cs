@@ -165,7 +165,7 @@ public class User
         }
 
         m_History.appFirstStartTime = DateTime.Now;
-        m_History.multi.averageScore = (long)40;
+        m_History.multi.averageScore = 40;
     }
     public void CreateBySaveData()
     {

@@ -154,7 +154,6 @@ public class Shop
         ItemBox box = GetBox(id);
         if (box != null)
         {
-            int n = total;
             float normal = box.BoxTable.normal;
             float rare = box.BoxTable.rare;
             float epic = box.BoxTable.epic;
@@ -180,7 +179,7 @@ public class Shop
                 qualities.Add(ItemQuality.Legend);
             }
 
-            for (int i = 0; i < n; ++i)
+            for (int i = 0; i < total; ++i)
             {
                 //갖고 있으며 완성하지 못한 아이템을 찾는다
                 List<OwnItem> remain = new List<OwnItem>();
@@ -215,16 +214,16 @@ public class Shop
                         //갖고 있지 않은 아이템을 찾는다
                         foreach (ItemTable item in items)
                         {
-                            bool isNotOwn = false;
+                            bool isOwned = false;
                             foreach (OwnItem own in ownItems)
                             {
                                 if (own.table.Id == item.Id)
                                 {
-                                    isNotOwn = true;
+                                    isOwned = true;
                                 }
                             }
 
-                            if (isNotOwn == false)
+                            if (isOwned == false)
                             {
                                 itemNotOwns.Add(item);
                             }
@@ -249,16 +248,16 @@ public class Shop
                     //갖고 있지 않은 아이템을 찾는다
                     foreach (ItemTable item in items)
                     {
-                        bool isNotOwn = false;
+                        bool isOwned = false;
                         foreach (OwnItem own in ownItems)
                         {
                             if (own.table.Id == item.Id)
                             {
-                                isNotOwn = true;
+                                isOwned = true;
                             }
                         }
 
-                        if (isNotOwn == false)
+                        if (isOwned == false)
                         {
                             itemNotOwns.Add(item);
                         }
@@ -289,20 +288,20 @@ public class Shop
                 pickItem.quality = pick.Quality;
                 results.Add(pickItem);
 
-                OwnItem itemPit = ownItems.Find(x => { return x.table.Id == pick.Id; });
-                if (itemPit != null)
+                OwnItem ownedPick = ownItems.Find(x => { return x.table.Id == pick.Id; });
+                if (ownedPick != null)
                 {
-                    if (itemPit.curPiece == itemPit.table.Piece)
+                    if (ownedPick.curPiece == ownedPick.table.Piece)
                     {
                         //골드로 돌려준다.
                         pickItem.itemType = ItemType.Gold;
-                        pickItem.receiveCount = itemPit.table.Price;
+                        pickItem.receiveCount = ownedPick.table.Price;
                         pickItem.quality = ItemQuality.Normal;
                     }
                     else
                     {
-                        pickItem.oldCount = itemPit.curPiece;
-                        itemPit.curPiece += 1;
+                        pickItem.oldCount = ownedPick.curPiece;
+                        ownedPick.curPiece += 1;
                     }
                 }
                 else

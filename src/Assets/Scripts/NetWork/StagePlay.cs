@@ -116,7 +116,7 @@ public class StagePlay
     public bool RegenPlayPoint()
     {
         int max = (int)SingletonMonoBehaviour<TableManager>.Instance.GetCommon(CommonId.StagePlayPointMax);
-        if (m_PlayPoint >= (int)max)
+        if (m_PlayPoint >= max)
         {
             m_IsRegenPlayPoint = false;
             return false;
@@ -147,7 +147,7 @@ public class StagePlay
         }
         else
         {
-            if (m_PlayPoint < (int)max)
+            if (m_PlayPoint < max)
             {
                 m_RegenStart = DateTime.Now;
                 m_IsRegenPlayPoint = true;            
@@ -216,9 +216,9 @@ public class StagePlay
 
         StagePlay.Goal target = new StagePlay.Goal();
         target.star = addStar;
-        if (target.star > 3)
+        if (target.star > StarMax)
         {
-            target.star = 3;
+            target.star = StarMax;
         }
 
         m_AchieveGoal.Add(stageId, target);
