@@ -184,7 +184,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         }
         else
         {
-            System.Action stageListMove = () =>
+            System.Action shopMove = () =>
             {
                 UIViewManager.Instance.RemoveAll();
 
@@ -204,7 +204,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                 AppManager.Instance.GotoLobby();
             };
 
-            System.Action pin10Move = () =>
+            System.Action pin100Move = () =>
             {
                 UIViewManager.Instance.RemoveAll();
 
@@ -213,13 +213,13 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                 AppManager.Instance.GotoLobby();
             };
 
-            if (AppManager.Instance.ShowNoticeBox(stageListMove) == false)
+            if (AppManager.Instance.ShowNoticeBox(shopMove) == false)
             {
                 if (AppManager.Instance.ShowNoticeMulti(multiMove) == false)
                 {
                     if (m_GameType != GameType.Pin100)
                     {
-                        AppManager.Instance.ShowNoticePin100(pin10Move);
+                        AppManager.Instance.ShowNoticePin100(pin100Move);
                     }
                 }
             }
@@ -228,7 +228,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
             {
                 if (AdMobManager.Instance.adPoint == 0 && success == true) // 스테이지를 성공하고 게임을 종료하면 나옴
                 {
-                    AdMobManager.Instance.ShowInterstial();
+                    AdMobManager.Instance.ShowInterstitial();
                     AdMobManager.Instance.adPoint = 0;
                 }
                 else
@@ -236,7 +236,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                     AdMobManager.Instance.adPoint++;
                     if (AdMobManager.Instance.adPoint >= 2)
                     {
-                        AdMobManager.Instance.ShowInterstial();
+                        AdMobManager.Instance.ShowInterstitial();
                         AdMobManager.Instance.adPoint = 0;
                     }
                 }

@@ -103,7 +103,7 @@ public class GooglePlayManager : SingletonMonoBehaviour<GooglePlayManager> {
 				SavedGameMetadataUpdate.Builder builder = new SavedGameMetadataUpdate.Builder();
 				builder = builder.WithUpdatedPlayedTime(newPlayedTime).WithUpdatedDescription("Saved game at " + DateTime.Now);
 				SavedGameMetadataUpdate updatedMetadata = builder.Build();
-				savedGameClient.CommitUpdate(game, updatedMetadata, Encoding.UTF8.GetBytes(data), (saveStatus, game2) => {
+				savedGameClient.CommitUpdate(game, updatedMetadata, Encoding.UTF8.GetBytes(data), (saveStatus, updatedGame) => {
 					if(saveStatus == SavedGameRequestStatus.Success) {
 						if(callback != null) {
 							callback(saveStatus);

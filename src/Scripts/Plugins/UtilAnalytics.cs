@@ -75,10 +75,10 @@ public class UtilAnalytics {
 		MultiResult(multiId, meScore, opponetScore);
 	}
 	static void MultiResult(int multiId, int meScore, int opponetScore) {
-		Parameter[] LevelUpParameters = {
+		Parameter[] parameters = {
 			new Parameter("score_me_opponet", string.Format("{0:000}", multiId) + ":" + meScore.ToString() + "-" + opponetScore.ToString())
 		};
-		FirebaseAnalytics.LogEvent("multi_result", LevelUpParameters);
+		FirebaseAnalytics.LogEvent("multi_result", parameters);
 	}
 
 	public static void BotStart(int multiId) {
@@ -97,10 +97,10 @@ public class UtilAnalytics {
 		BotResult(multiId, meScore, opponetScore);
 	}
 	static void BotResult(int multiId, int meScore, int opponetScore) {
-		Parameter[] LevelUpParameters = {
+		Parameter[] parameters = {
 			new Parameter("score_me_opponet", string.Format("{0:000}", multiId) + ":" + meScore.ToString() + "-" + opponetScore.ToString())
 		};
-		FirebaseAnalytics.LogEvent("bot_result", LevelUpParameters);
+		FirebaseAnalytics.LogEvent("bot_result", parameters);
 	}
 
 	public static void Pin100Start() {
@@ -118,10 +118,10 @@ public class UtilAnalytics {
 	}
 
 	public static void RewardVideo(string tag) {
-		Parameter[] LevelUpParameters = {
+		Parameter[] parameters = {
 			new Parameter("tag", tag)
 		};
-		FirebaseAnalytics.LogEvent("reward_video", LevelUpParameters);
+		FirebaseAnalytics.LogEvent("reward_video", parameters);
 	}
 
 	public static void AppStartByPush() {
@@ -129,9 +129,9 @@ public class UtilAnalytics {
 	}
 
 	public static void UseGold(string itemId) {
-		Parameter[] LevelUpParameters = {
+		Parameter[] parameters = {
 			new Parameter(FirebaseAnalytics.ParameterItemId, itemId)
 		};
-		FirebaseAnalytics.LogEvent("buy", LevelUpParameters);
+		FirebaseAnalytics.LogEvent("buy", parameters);
 	}
 }

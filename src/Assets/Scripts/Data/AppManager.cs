@@ -60,14 +60,14 @@ public class AppManager : SingletonMonoBehaviour<AppManager>
     {
         m_User = new User();
 
-        StateMachineRunner mMachineRunner = GetComponent<StateMachineRunner>();
+        StateMachineRunner runner = GetComponent<StateMachineRunner>();
 
-        if (mMachineRunner == null)
+        if (runner == null)
         {
-            mMachineRunner = gameObject.AddComponent<StateMachineRunner>();
+            runner = gameObject.AddComponent<StateMachineRunner>();
         }
 
-        m_Fsm = mMachineRunner.Initialize<State>(this);
+        m_Fsm = runner.Initialize<State>(this);
 
         UIViewManager.Instance.OnFrontViewChanged = OnUIViewChanged;
 
@@ -258,11 +258,11 @@ public class AppManager : SingletonMonoBehaviour<AppManager>
 	void ChangeLane(string matName) {
 		Material lanMat = ResourceManager.Instance.GetLaneMaterial(matName);
 		if (lanMat != null) {
-			GameObject obj = GameObject.FindWithTag("Lane");
-			if (obj != null) {
-				Renderer ren = obj.GetComponent<Renderer>();
-				if(ren != null && !ren.sharedMaterial.name.Contains(matName)) {
-					ren.sharedMaterial = lanMat;
+			GameObject lane = GameObject.FindWithTag("Lane");
+			if (lane != null) {
+				Renderer renderer = lane.GetComponent<Renderer>();
+				if(renderer != null && !renderer.sharedMaterial.name.Contains(matName)) {
+					renderer.sharedMaterial = lanMat;
 				}
 			} else {
 				Debug.LogError("not find lane");
@@ -320,10 +320,8 @@ public class AppManager : SingletonMonoBehaviour<AppManager>
     {
         try
         {
-            string file = string.Empty;
-
-            file = UtilFile.ReadDecrypt(GetLocalFileName());
-            m_User = JsonConvert.DeserializeObject<User>(file);
+            string json = UtilFile.ReadDecrypt(GetLocalFileName());
+            m_User = JsonConvert.DeserializeObject<User>(json);
             m_User.CreateBySaveData();
         }
         catch (Exception)
@@ -560,9 +558,7 @@ public class AppManager : SingletonMonoBehaviour<AppManager>
         {
             var daily = m_User.eventDaily;
             var time = daily.GetLeftTime();
-            var add = TimeSpan.FromMinutes(20);
-
-            time += add;
+            time += TimeSpan.FromMinutes(20);
 
             UtilPush.SendLocalPush(UtilLocal.Get(310), UtilLocal.Get(224), time);
         }

@@ -125,28 +125,28 @@ public class EventDaySale
 
 			float RateTotal = (RateNormal + RateRare + RateEpic + RateLegend);
 
-			ItemQuality q = ItemQuality.Normal;
+			ItemQuality quality = ItemQuality.Normal;
 			for (int i = 0; i < SlotMax; i++)
 			{
 				float weight = UnityEngine.Random.Range(0.0f, RateTotal);
 				if (weight <= RateNormal)
 				{
-					q = ItemQuality.Normal;
+					quality = ItemQuality.Normal;
 				}
 				else if (weight <= (RateNormal + RateRare))
 				{
-					q = ItemQuality.Rare;
+					quality = ItemQuality.Rare;
 				}
 				else if (weight <= (RateNormal + RateRare + RateEpic))
 				{
-					q = ItemQuality.Epic;
+					quality = ItemQuality.Epic;
 				}
 				else if (weight <= (RateNormal + RateRare + RateEpic + RateLegend))
 				{
-					q = ItemQuality.Legend;
+					quality = ItemQuality.Legend;
 				}
 
-				List<ItemTable> list = user.inventory.GetItemsUnOwnAndUnCompleteInBox(q, ignore);
+				List<ItemTable> list = user.inventory.GetItemsUnOwnAndUnCompleteInBox(quality, ignore);
 				if (list.Count > 0)
 				{
 					ItemTable table = list[UnityEngine.Random.Range(0, list.Count)];

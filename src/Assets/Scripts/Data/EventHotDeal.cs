@@ -69,10 +69,9 @@ public class EventHotDeal
 	/// <returns>The left open time.</returns>
 	public TimeSpan GetLeftOpenTime()
 	{
-		int sec = (int)SingletonMonoBehaviour<TableManager>.Instance.GetCommon(CommonId.HotDealOpenTime);
-		int second = sec;
+		int seconds = (int)SingletonMonoBehaviour<TableManager>.Instance.GetCommon(CommonId.HotDealOpenTime);
 
-		TimeSpan PeriodSec = new TimeSpan(0, 0, second);
+		TimeSpan PeriodSec = new TimeSpan(0, 0, seconds);
 
 
 		TimeSpan LongTime = DateTime.Now - this.lockTime;
@@ -82,10 +81,9 @@ public class EventHotDeal
 
 	public TimeSpan GetLeftEndTime()
 	{
-		int sec = (int)SingletonMonoBehaviour<TableManager>.Instance.GetCommon(CommonId.HotDealMaintainTime);
-		int second = sec;
+		int seconds = (int)SingletonMonoBehaviour<TableManager>.Instance.GetCommon(CommonId.HotDealMaintainTime);
 
-		TimeSpan PeriodSec = new TimeSpan(0, 0, second);
+		TimeSpan PeriodSec = new TimeSpan(0, 0, seconds);
 
 
 		TimeSpan LongTime = DateTime.Now - this.openTime;

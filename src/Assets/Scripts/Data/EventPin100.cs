@@ -75,10 +75,9 @@ public class EventPin100
 	/// <returns>The left time.</returns>
 	public TimeSpan GetLeftTime()
 	{
-		int sec = (int)SingletonMonoBehaviour<TableManager>.Instance.GetCommon(CommonId.Pin100OpenTime);
-		int second = sec;
+		int seconds = (int)SingletonMonoBehaviour<TableManager>.Instance.GetCommon(CommonId.Pin100OpenTime);
 
-		TimeSpan PeriodSec = new TimeSpan(0, 0, second);
+		TimeSpan PeriodSec = new TimeSpan(0, 0, seconds);
 
 
 		TimeSpan LongTime = DateTime.Now - this.m_LockTime;

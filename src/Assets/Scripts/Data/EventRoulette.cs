@@ -39,10 +39,9 @@ public class EventRoulette
 	/// <returns>The left time.</returns>
 	public TimeSpan GetLeftTime()
 	{
-		int sec = (int)SingletonMonoBehaviour<TableManager>.Instance.GetCommon(CommonId.RouletteOpenTime);
-		int second = sec;
+		int seconds = (int)SingletonMonoBehaviour<TableManager>.Instance.GetCommon(CommonId.RouletteOpenTime);
 
-		TimeSpan PeriodSec = new TimeSpan(0, 0, second);
+		TimeSpan PeriodSec = new TimeSpan(0, 0, seconds);
 
 
 		TimeSpan LongTime = DateTime.Now - this.m_LockTime;

@@ -91,13 +91,13 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
         }
     }
 
-    public void StopLoopEffect(string fileName)
+    public void StopLoopEffect(string clipName)
     {
         for (int i = 0; i < loopEffectAudios.Count; i++)
         {
             if (loopEffectAudios[i].clip != null)
             {
-                if (loopEffectAudios[i].clip.name.ToLower() == fileName.ToLower())
+                if (loopEffectAudios[i].clip.name.ToLower() == clipName.ToLower())
                 {
                     loopEffectAudios[i].Stop();
                     loopEffectAudios[i].clip = null;
@@ -165,16 +165,16 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
         this.bgmAudio.Play();
     }
 
-    public void EnableSfx(bool flag)
+    public void EnableSfx(bool enable)
     {
-        m_SfxEnable = flag;
+        m_SfxEnable = enable;
         if (m_SfxEnable == false)
             this.StopAllEffect();
     }
 
-    public void EnableBgm(bool flag)
+    public void EnableBgm(bool enable)
     {
-        m_BgmEnable = flag;
+        m_BgmEnable = enable;
 
         if (m_BgmEnable == false)
             this.StopBGM();

@@ -70,13 +70,13 @@ public class TableManager : SingletonMonoBehaviour<TableManager>
                 {
                     m_BotDic.Add(m_Bots[i].AverageScore, new List<BotTable>());
                 }
-                var bot = m_BotDic[m_Bots[i].AverageScore];
-                bot.Add(m_Bots[i]);
+                var bots = m_BotDic[m_Bots[i].AverageScore];
+                bots.Add(m_Bots[i]);
 
                 if(maxAverage <= m_Bots[i].AverageScore)
                 {
                     maxAverage = m_Bots[i].AverageScore;
-                    m_HighAverageBots = bot;
+                    m_HighAverageBots = bots;
                 }                
             }
 
@@ -159,15 +159,15 @@ public class TableManager : SingletonMonoBehaviour<TableManager>
         return itemTables;
     }
 
-    public List<ItemTable> GetItemsInBox(List<ItemQuality> qualties)
+    public List<ItemTable> GetItemsInBox(List<ItemQuality> qualities)
     {
         List<ItemTable> itemTables = new List<ItemTable>();
 
         for (int i = 0; i < m_Items.Count; i++)
         {
-            for (int j = 0; j < qualties.Count; j++)
+            for (int j = 0; j < qualities.Count; j++)
             {
-                if (m_Items[i].Quality == qualties[j])
+                if (m_Items[i].Quality == qualities[j])
                 {
                     if (m_Items[i].IsBox == YesOrNo.No)
                     {
@@ -256,31 +256,31 @@ public class TableManager : SingletonMonoBehaviour<TableManager>
     {
         UnityEngine.Random.InitState(Time.frameCount);
 
-        List<BotTable> temps = new List<BotTable>();
-        List<BotTable> temps2 = new List<BotTable>();
+        List<BotTable> botsInRange = new List<BotTable>();
+        List<BotTable> botsAtOrAbove = new List<BotTable>();
         for (int i = 0; i < m_Bots.Count; i++)
         {
             if (m_Bots[i].Level >= limitLevel && m_Bots[i].Level <= limitLevel + offset)
             {
-                temps.Add(m_Bots[i]);
+                botsInRange.Add(m_Bots[i]);
             }
             if(m_Bots[i].Level >= limitLevel)
             {
-                temps2.Add(m_Bots[i]);
+                botsAtOrAbove.Add(m_Bots[i]);
             }
         }
 
-        if (temps.Count > 0)
+        if (botsInRange.Count > 0)
         {
-            int index = UnityEngine.Random.Range(0, temps.Count);
-            return temps[index];
+            int index = UnityEngine.Random.Range(0, botsInRange.Count);
+            return botsInRange[index];
         }
         else
         {
-            if (temps2.Count > 0)
+            if (botsAtOrAbove.Count > 0)
             {
-                int index = UnityEngine.Random.Range(0, temps2.Count);
-                return temps2[index];
+                int index = UnityEngine.Random.Range(0, botsAtOrAbove.Count);
+                return botsAtOrAbove[index];
             }
             else
             {
@@ -296,29 +296,29 @@ public class TableManager : SingletonMonoBehaviour<TableManager>
         {
             if (m_BotDic.ContainsKey(average))
             {
-                var temp1 = m_BotDic[average];
-                List<BotTable> temps = new List<BotTable>();
+                var sameAverageBots = m_BotDic[average];
+                List<BotTable> candidates = new List<BotTable>();
                 
                 // 기존에 뽑았던 봇 제외
-                for (int i = 0; i < temp1.Count; i++)
+                for (int i = 0; i < sameAverageBots.Count; i++)
                 {
                     var except = false;
                     for (int j = 0; j < exceptIds.Count; j++)
                     {
-                        if(temp1[i].Id == exceptIds[j])
+                        if(sameAverageBots[i].Id == exceptIds[j])
                         {
                             except = true;
                         }
                     }
                     if(!except)
-                        temps.Add(temp1[i]);
+                        candidates.Add(sameAverageBots[i]);
                 }
 
                 // 제외하고 3명이 남는 최대 에버리지
-                if (temps.Count >= 3)
+                if (candidates.Count >= 3)
                 {
-                    int index = UnityEngine.Random.Range(0, temps.Count);
-                    return temps[index];
+                    int index = UnityEngine.Random.Range(0, candidates.Count);
+                    return candidates[index];
                 }
             }
         }
@@ -413,11 +413,9 @@ public class TableManager : SingletonMonoBehaviour<TableManager>
     private string LoadTable(string fileName)
     {
         var path = "Table/" + fileName;
-        TextAsset t = null;
-        t = (TextAsset)Resources.Load(path, typeof(TextAsset));
+        TextAsset textAsset = (TextAsset)Resources.Load(path, typeof(TextAsset));
 
-        var data = string.Empty;
-        data = UtilCryption.Decrypt(t.text);
+        var data = UtilCryption.Decrypt(textAsset.text);
         if (!string.IsNullOrEmpty(data))
         {
             return data;

@@ -7,11 +7,11 @@ public static class UtilFind
     /// </summary>
     public static T GetComponentInChildren<T>(this GameObject root, string name) where T : Component
     {
-        GameObject obj = GetGameObjectInChildren(root, name);
-        if (obj == null)
+        GameObject child = GetGameObjectInChildren(root, name);
+        if (child == null)
             return null;
 
-        return obj.GetComponent<T>();
+        return child.GetComponent<T>();
     }
 
     public static GameObject GetGameObjectInChildren(this GameObject root, string name)

@@ -22,8 +22,8 @@ namespace Stage
             DestroyStage();
 
             GameObject prefab = SingletonMonoBehaviour<ResourceManager>.Instance.LoadPrefab(table.stageResource);
-            GameObject obj = Instantiate(prefab, transform, false);
-            m_CurStageData = obj.GetComponent<StageData>();
+            GameObject stageObject = Instantiate(prefab, transform, false);
+            m_CurStageData = stageObject.GetComponent<StageData>();
         }
 
         public void DestroyStage()

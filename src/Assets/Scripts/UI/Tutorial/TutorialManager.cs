@@ -124,8 +124,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
     {
         if (m_Tutorial.curState < State.PlayEnd)
         {
-            var am = SingletonMonoBehaviour<AppManager>.Instance;
-            am.GameStart(GameType.Stage, 1);
+            SingletonMonoBehaviour<AppManager>.Instance.GameStart(GameType.Stage, 1);
             return true;
         }
         return false;
