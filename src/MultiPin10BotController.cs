@@ -99,7 +99,7 @@ public class MultiPin10BotController : BaseGameController
     private bool m_IsPause = false;
     private DateTime m_PauseStartTime = DateTime.Now;
 
-    private new int m_CurFrame = 1;
+    private int m_CurFrame = 1;
 
     private IEnumerator m_EmoCorountine;
 
@@ -183,8 +183,7 @@ public class MultiPin10BotController : BaseGameController
 
         // 봇 생성
         int winStreak = (int)user.history.multi.winStreak;
-        int averageScore = 0;
-        averageScore = (int)user.history.multi.averageScore;
+        int averageScore = (int)user.history.multi.averageScore;
 
         if (averageScore <= 100)
         {
@@ -577,8 +576,6 @@ public class MultiPin10BotController : BaseGameController
     {
         m_UIMultiPlay.SetActiveItemChange(false);
         m_CameraController.Shot(m_BallController.transform);
-
-        Option option = SingletonMonoBehaviour<AppManager>.Instance.User.option;
 
         InitSpin();
 

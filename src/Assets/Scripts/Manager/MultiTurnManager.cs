@@ -212,11 +212,11 @@ public class MultiTurnManager : MonoBehaviourPunCallbacks, IOnEventCallback
     {
         // 결과 점수
         string strBowlingScore = Newtonsoft.Json.JsonConvert.SerializeObject(bowlingScore);
-        string remainpins = Newtonsoft.Json.JsonConvert.SerializeObject(remainPins);
+        string strRemainPins = Newtonsoft.Json.JsonConvert.SerializeObject(remainPins);
 
         ExitGames.Client.Photon.Hashtable playerProperty = new ExitGames.Client.Photon.Hashtable();
         playerProperty.Add(Setting.PlayerScore, strBowlingScore);
-        playerProperty.Add(Setting.PlayerRemainPins, remainpins);
+        playerProperty.Add(Setting.PlayerRemainPins, strRemainPins);
 
 
         PhotonNetwork.LocalPlayer.SetCustomProperties(playerProperty);
@@ -227,10 +227,10 @@ public class MultiTurnManager : MonoBehaviourPunCallbacks, IOnEventCallback
     {
         if (PhotonNetwork.IsMasterClient)
         {
-            ExitGames.Client.Photon.Hashtable playerProperty = new ExitGames.Client.Photon.Hashtable();
-            playerProperty[Setting.GameEnd] = 1;
+            ExitGames.Client.Photon.Hashtable roomProperty = new ExitGames.Client.Photon.Hashtable();
+            roomProperty[Setting.GameEnd] = 1;
 
-            PhotonNetwork.CurrentRoom.SetCustomProperties(playerProperty);
+            PhotonNetwork.CurrentRoom.SetCustomProperties(roomProperty);
         }
     }
 

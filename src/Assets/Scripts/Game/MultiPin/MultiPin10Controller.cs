@@ -111,12 +111,12 @@ public class MultiPin10Controller : BaseGameController
         m_MultiTurnManager.OnRecvGutter = HItGutterByOpponet;
         m_MultiTurnManager.OnRecvEmoticon = ShowEmoByOpponet;
 
-        m_MultiTurnManager.OnPhotonConnectedToMaster = new System.Action(OnConnectedToMaster);
-        m_MultiTurnManager.OnPhotonDisconnected = new System.Action<DisconnectCause>(OnDisconnected);
-        m_MultiTurnManager.OnPhotonJoinRandomFailed = new System.Action<short, string>(OnJoinRandomFailed);
-        m_MultiTurnManager.OnPhotonJoinRoom = new System.Action(OnJoinedRoom);
-        m_MultiTurnManager.OnPhotonPlayerEnteredRoom= new System.Action<Player>(OnPlayerEnteredRoom);
-        m_MultiTurnManager.OnPhotonPlayerLeftRoom = new System.Action<Player>(OnPlayerLeftRoom);
+        m_MultiTurnManager.OnPhotonConnectedToMaster = OnConnectedToMaster;
+        m_MultiTurnManager.OnPhotonDisconnected = OnDisconnected;
+        m_MultiTurnManager.OnPhotonJoinRandomFailed = OnJoinRandomFailed;
+        m_MultiTurnManager.OnPhotonJoinRoom = OnJoinedRoom;
+        m_MultiTurnManager.OnPhotonPlayerEnteredRoom= OnPlayerEnteredRoom;
+        m_MultiTurnManager.OnPhotonPlayerLeftRoom = OnPlayerLeftRoom;
 
         // Sound.
         SingletonMonoBehaviour<SoundManager>.Instance.PlayBGM("bgm_matchloading", true);
@@ -286,7 +286,7 @@ public class MultiPin10Controller : BaseGameController
 
         if (m_CheckTimer)
         {
-            m_UIMultiPlay.SetOpponetTimer(m_MultiTurnManager.GetRemainingSecondsInRoll(), 15.0f);
+            m_UIMultiPlay.SetOpponetTimer(m_MultiTurnManager.GetRemainingSecondsInRoll(), MultiTurnManager.Setting.RollDurationTime);
         }
     }
     #endregion OpponetTurnWaiting
@@ -321,8 +321,8 @@ public class MultiPin10Controller : BaseGameController
                                 PhotonNetwork.Destroy(m_BallController.GetComponent<PhotonView>());
                             }
 
-                            GameObject obj = PhotonNetwork.Instantiate("Ball/" + slots[i].ItemTable.ResourceName, Vector3.zero, Quaternion.identity);
-                            m_BallController = obj.GetComponent<BallController>();
+                            GameObject ballObj = PhotonNetwork.Instantiate("Ball/" + slots[i].ItemTable.ResourceName, Vector3.zero, Quaternion.identity);
+                            m_BallController = ballObj.GetComponent<BallController>();
                         }
                     }
                     else if (slots[i].ItemTable.Type == ItemType.Lane)
@@ -384,14 +384,14 @@ public class MultiPin10Controller : BaseGameController
     {
         if (m_CheckTimer)
         {
-            bool isTouch = UpdateInput();
-            if (isTouch)
+            bool isSwipe = UpdateInput();
+            if (isSwipe)
             {
                 m_Fsm.ChangeState(State.Rolling);
             }
             else
             {
-                m_UIMultiPlay.SetMeTimer(m_MultiTurnManager.GetRemainingSecondsInRoll(), 15.0f);
+                m_UIMultiPlay.SetMeTimer(m_MultiTurnManager.GetRemainingSecondsInRoll(), MultiTurnManager.Setting.RollDurationTime);
                 if (m_MultiTurnManager.GetRemainingSecondsInRoll() <= 0.0f)
                 {
                     float value = Random.Range(0.0f, 1000.0f);
@@ -428,7 +428,6 @@ public class MultiPin10Controller : BaseGameController
         m_MultiTurnManager.SendC_RollBall();
         m_CameraController.Shot(m_BallController.transform);
 
-        Option option = SingletonMonoBehaviour<AppManager>.Instance.User.option;
         InitSpin();
     }
 
@@ -485,12 +484,12 @@ public class MultiPin10Controller : BaseGameController
 
         DespawnBall();
 
-        List<PinController> pins = new List<PinController>();
+        List<PinController> knockDownPins = new List<PinController>();
         for (int i = 0; i < m_Pins.Count; ++i)
         {
             if (m_Pins[i].IsKnockDown())
             {
-                pins.Add(m_Pins[i]);
+                knockDownPins.Add(m_Pins[i]);
             }
             else
             {
@@ -498,17 +497,17 @@ public class MultiPin10Controller : BaseGameController
             }
         }
 
-        for (int i = 0; i < pins.Count; ++i)
+        for (int i = 0; i < knockDownPins.Count; ++i)
         {
-            PhotonView photonView = pins[i].GetComponent<PhotonView>();
+            PhotonView photonView = knockDownPins[i].GetComponent<PhotonView>();
             if (photonView.IsMine)
             {
-                PhotonNetwork.Destroy(pins[i].gameObject);
+                PhotonNetwork.Destroy(knockDownPins[i].gameObject);
             }
         }
 
-        m_Pins.RemoveAll(new System.Predicate<PinController>(pins.Contains));
-        m_MeScore.AddScore(m_MultiTurnManager.GetFrame(), pins.Count);
+        m_Pins.RemoveAll(knockDownPins.Contains);
+        m_MeScore.AddScore(m_MultiTurnManager.GetFrame(), knockDownPins.Count);
 
         List<int> remainPins = new List<int>();
         for (int i = 0; i < m_Pins.Count; ++i)
@@ -517,7 +516,7 @@ public class MultiPin10Controller : BaseGameController
         }
         m_MultiTurnManager.SendC_RollFinish(m_MeScore, remainPins);
 
-        if (pins.Count > 0)
+        if (knockDownPins.Count > 0)
         {
             // Sound.
             SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShot("se_totalscore");
@@ -607,7 +606,7 @@ public class MultiPin10Controller : BaseGameController
             if (PhotonNetwork.PlayerListOthers.Length > 0)
             {
                 var playerProperties = PhotonNetwork.PlayerListOthers[0].CustomProperties;
-                string json = (string)playerProperties["PS"];
+                string json = (string)playerProperties[MultiTurnManager.Setting.PlayerScore];
                 BowlingScore opponetScore = JsonConvert.DeserializeObject<BowlingScore>(json);
 
                 multiResult.SetResult(m_MeScore, opponetScore, opponet, m_MultiTable);
@@ -742,9 +741,9 @@ public class MultiPin10Controller : BaseGameController
                 Player opponet = PhotonNetwork.PlayerListOthers[0];
                 ExitGames.Client.Photon.Hashtable playerProperties = opponet.CustomProperties;
                 BowlingScore opponetScore = null;
-                if (playerProperties.ContainsKey("PS"))
+                if (playerProperties.ContainsKey(MultiTurnManager.Setting.PlayerScore))
                 {
-                    string json = (string)playerProperties["PS"];
+                    string json = (string)playerProperties[MultiTurnManager.Setting.PlayerScore];
                     opponetScore = JsonConvert.DeserializeObject<BowlingScore>(json);
                 }
 
@@ -913,8 +912,8 @@ public class MultiPin10Controller : BaseGameController
         List<Vector3> positions = Get10PinPositions();
         for (int i = 0; i < positions.Count; ++i)
         {
-            GameObject obj = PhotonNetwork.Instantiate("Pin/Item_Pin_01", positions[i], Quaternion.identity);
-            PinController pin = obj.GetComponent<PinController>();
+            GameObject pinObj = PhotonNetwork.Instantiate("Pin/Item_Pin_01", positions[i], Quaternion.identity);
+            PinController pin = pinObj.GetComponent<PinController>();
             pin.PinNumber = i + 1;
             pin.Init();
 
@@ -932,7 +931,7 @@ public class MultiPin10Controller : BaseGameController
           
         if (pause == false && m_Fsm.State != State.GameFinish)
         {
-            if ((System.DateTime.Now - m_PauseStartTime).TotalSeconds >= (float)MultiPin10Controller.Setting.BackgroundMax)
+            if ((System.DateTime.Now - m_PauseStartTime).TotalSeconds >= MultiPin10Controller.Setting.BackgroundMax)
             {
                 m_IsQuitByMe = true;
                 m_Fsm.ChangeState(State.GameFinish);
