@@ -86,10 +86,10 @@ public class BaseGameController : MonoBehaviour
 
     private Vector2 GetNormalizedMousePosition(Vector3 mousePosition)
     {
-        float sensitivityX = mousePosition.x / Screen.width;
-        float sensitivityY = mousePosition.y / Screen.height;
+        float ratioX = mousePosition.x / Screen.width;
+        float ratioY = mousePosition.y / Screen.height;
 
-        var normalizedMousePosition = new Vector3(sensitivityX - 0.5f, sensitivityY - 0.5f, 0);
+        var normalizedMousePosition = new Vector3(ratioX - 0.5f, ratioY - 0.5f, 0);
 
         return normalizedMousePosition;
     }
@@ -204,25 +204,25 @@ public class BaseGameController : MonoBehaviour
         {
             var dragEnd = GetNormalizedMousePosition(Input.mousePosition);
             
-            var val = m_DragStart.y - dragEnd.y; // 아래로 드래그 +, 위로 드래그 -
-            var value = Mathf.Abs(val) * 1000.0f * Time.deltaTime;
+            var dragDeltaY = m_DragStart.y - dragEnd.y; // 아래로 드래그 +, 위로 드래그 -
+            var pullStep = Mathf.Abs(dragDeltaY) * 1000.0f * Time.deltaTime;
 
-            if (val > 0)
+            if (dragDeltaY > 0)
             {
-                m_BallLerp = Mathf.Clamp(m_BallLerp + value, 0, 1);
+                m_BallLerp = Mathf.Clamp(m_BallLerp + pullStep, 0, 1);
                 float y = DOVirtual.EasedValue(0, 0.15f, m_BallLerp, Ease.InQuart);
                 float z = DOVirtual.EasedValue(0, -0.15f, m_BallLerp, Ease.Linear);
                 m_BallController.transform.position = new Vector3(m_BallController.transform.position.x, y + m_BallHeight, z);
             }
             else if (m_BallLerp > 0.3f)
             {
-                var value2 = Mathf.Abs(val) * 2500.0f * Time.deltaTime;
-                m_BallLerp = Mathf.Clamp(m_BallLerp - value2, 0, 1);
+                var releaseStep = Mathf.Abs(dragDeltaY) * 2500.0f * Time.deltaTime;
+                m_BallLerp = Mathf.Clamp(m_BallLerp - releaseStep, 0, 1);
                 float y = DOVirtual.EasedValue(0, 0.15f, m_BallLerp, Ease.InCubic);
                 float z = DOVirtual.EasedValue(0, -0.15f, m_BallLerp, Ease.Linear);
                 m_BallController.transform.position = new Vector3(m_BallController.transform.position.x, y + m_BallHeight, z);
             }
-            else if (val <= -0.015f)
+            else if (dragDeltaY <= -0.015f)
             {
                 Vector3 viewStart = Camera.main.ScreenToWorldPoint(new Vector3(m_DragStartReal.x, m_DragStartReal.y, -Camera.main.transform.position.z));
                 Vector3 viewEnd = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, -Camera.main.transform.position.z));
@@ -234,10 +234,8 @@ public class BaseGameController : MonoBehaviour
                 moveVector.x /= 90;
                 moveVector.Normalize();
 
-                var endPoint = moveVector;
-
                 var user = AppManager.Instance.User;
-                m_BallController.Shot(endPoint, user.inventory.GetSpin());
+                m_BallController.Shot(moveVector, user.inventory.GetSpin());
 
                 return true;
             }

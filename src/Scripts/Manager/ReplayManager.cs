@@ -222,7 +222,6 @@ public class ReplayManager : SingletonMonoBehaviour<ReplayManager>
     public void RecordStart(GameObject target, string tag, int frame, int turn)
     {
         int frameIndex = frame - 1;
-        int turnIndex = turn - 1;
         
         m_IsRecordStart = true;
 
@@ -280,10 +279,10 @@ public class ReplayManager : SingletonMonoBehaviour<ReplayManager>
 
         if (animData != null)
         {
-            AnimData.Event OneEvent = new AnimData.Event();
-            OneEvent.Time = m_RecordElapsedTime;
-            OneEvent.EventName = eventName;
-            animData.Events.Add(OneEvent);
+            AnimData.Event animEvent = new AnimData.Event();
+            animEvent.Time = m_RecordElapsedTime;
+            animEvent.EventName = eventName;
+            animData.Events.Add(animEvent);
         }
     }
     
@@ -452,9 +451,9 @@ public class ReplayManager : SingletonMonoBehaviour<ReplayManager>
             string path = targetBotList[i];
             
             var names = path.Split('_');
-            int value = int.Parse(names[0]);
+            int fileScore = int.Parse(names[0]);
 
-            if (selectedScore == value)
+            if (selectedScore == fileScore)
             {
                 searchedList.Add(targetBotList[i]);
             }

@@ -56,8 +56,8 @@ public class SingleStageController : BaseGameController
 		m_CameraController.Init (null);
 		SingletonMonoBehaviour<UIViewManager>.Instance.ShowLoading ();
 
-		var behaviour = this.gameObject.AddComponent<StateMachineRunner> ();
-		m_Fsm = behaviour.Initialize<BaseGameController.State> (this);
+		var runner = this.gameObject.AddComponent<StateMachineRunner> ();
+		m_Fsm = runner.Initialize<BaseGameController.State> (this);
 		m_StageTable = SingletonMonoBehaviour<TableManager>.Instance.GetStage (id);
 		m_Fsm.ChangeState (State.Loading);
 
@@ -290,7 +290,7 @@ public class SingleStageController : BaseGameController
 
 	void Rolling_Update ()
 	{
-		float spinElapsed = UpdateSpin ();
+		float inputSpin = UpdateSpin ();
 
 		List<int> scoreList = m_MeScore.GetFrameScore (1);
 		if (scoreList != null && scoreList.Count >= 1) {
@@ -298,7 +298,7 @@ public class SingleStageController : BaseGameController
 
 			if (type == Option.SpinType.Touch) {
 				if (TutorialManager.State.PlaySpinNoticeCheck == SingletonMonoBehaviour<TutorialManager>.Instance.GetState ()
-				    && spinElapsed >= 0f && spinElapsed <= 0.0025f) {
+				    && inputSpin >= 0f && inputSpin <= 0.0025f) {
 					SingletonMonoBehaviour<TutorialManager>.Instance.ChangeState (TutorialManager.State.PlaySpinNotice);
 				}
 			} else {
@@ -473,10 +473,10 @@ public class SingleStageController : BaseGameController
 		m_Pins.Clear ();
 
 		for (int i = 0; i < positions.Count; i++) {
-			GameObject pinObj = SingletonMonoBehaviour<ResourceManager>.Instance.LoadPrefab ("Pin/Item_Pin_01");
-			GameObject obj = Instantiate (pinObj, positions [i], Quaternion.identity);
+			GameObject pinPrefab = SingletonMonoBehaviour<ResourceManager>.Instance.LoadPrefab ("Pin/Item_Pin_01");
+			GameObject pinObj = Instantiate (pinPrefab, positions [i], Quaternion.identity);
 
-			PinController pinController = obj.GetComponent<PinController> ();
+			PinController pinController = pinObj.GetComponent<PinController> ();
 			pinController.PinNumber = i + 1;
 
 			pinController.Init ();
@@ -498,10 +498,10 @@ public class SingleStageController : BaseGameController
 		List<Vector3> pinPosList = Get10PinPositions ();
 
 		for (int i = 0; i < pinPosList.Count; i++) {
-			GameObject pinObj = SingletonMonoBehaviour<ResourceManager>.Instance.LoadPrefab ("Pin/Item_Pin_01");
-			GameObject obj = Instantiate (pinObj, pinPosList [i], Quaternion.identity);
+			GameObject pinPrefab = SingletonMonoBehaviour<ResourceManager>.Instance.LoadPrefab ("Pin/Item_Pin_01");
+			GameObject pinObj = Instantiate (pinPrefab, pinPosList [i], Quaternion.identity);
 
-			PinController pinController = obj.GetComponent<PinController> ();
+			PinController pinController = pinObj.GetComponent<PinController> ();
 			pinController.PinNumber = i + 1;
 
 			pinController.Init ();

@@ -70,14 +70,14 @@ public class SinglePin100Controller : BaseGameController
 		m_UIPlay = SingletonMonoBehaviour<UIViewManager>.Instance.PushView(typeof(UISinglePin100Play)) as UISinglePin100Play;
 		m_UIPlay.Init(m_TotalFrame, m_Pin100Table);
 
-		var bowling = user.inventory.GetSlot(ItemType.Ball);
-		var lane = user.inventory.GetSlot(ItemType.Lane);
+		var ballSlot = user.inventory.GetSlot(ItemType.Ball);
+		var laneSlot = user.inventory.GetSlot(ItemType.Lane);
 
-		var ball = SingletonMonoBehaviour<ResourceManager>.Instance.LoadAndInstantiate("Ball/" + bowling.ItemTable.ResourceName);
+		var ball = SingletonMonoBehaviour<ResourceManager>.Instance.LoadAndInstantiate("Ball/" + ballSlot.ItemTable.ResourceName);
 		m_BallController = ball.GetComponent<BallController>();
 
-		if (lane.ItemTable != null)
-			ChangeLane(lane.ItemTable.ResourceName);
+		if (laneSlot.ItemTable != null)
+			ChangeLane(laneSlot.ItemTable.ResourceName);
 
 		SingletonMonoBehaviour<SoundManager>.Instance.PlayBGMRandom(new List<string>()
 			{ "bgm_ingame1", "bgm_ingame2", "bgm_ingame3", "bgm_ingame4" });
@@ -116,8 +116,8 @@ public class SinglePin100Controller : BaseGameController
 
 	void UserInput_Update()
 	{
-		var isSpin = UpdateInput();
-		if (isSpin == true)
+		var isSwipe = UpdateInput();
+		if (isSwipe == true)
 		{
 			m_Fsm.ChangeState(State.Rolling);
 		}
@@ -133,8 +133,6 @@ public class SinglePin100Controller : BaseGameController
 	{
 		m_UIPlay.score.SetActive(false);
 		m_CameraController.ShotPin100(m_BallController.transform);
-
-		var option = AppManager.Instance.User.option;
 
 		InitSpin();
 	}
@@ -193,21 +191,21 @@ public class SinglePin100Controller : BaseGameController
 		DespawnBall();
 
 		// 쓰러진 핀은 제거한다.
-		var pinsTemp = new List<PinController>();
+		var knockDownPins = new List<PinController>();
 		for (int i = 0; i < m_Pins.Count; i++)
 		{
 			if (m_Pins[i].IsKnockDown() == true)
 			{
-				pinsTemp.Add(m_Pins[i]);
+				knockDownPins.Add(m_Pins[i]);
 			}
 		}
 
-		for (int i = 0; i < pinsTemp.Count; i++)
+		for (int i = 0; i < knockDownPins.Count; i++)
 		{
-			GameObject.Destroy(pinsTemp[i].gameObject);
+			GameObject.Destroy(knockDownPins[i].gameObject);
 		}
 
-		m_Pins.RemoveAll(pinsTemp.Contains);
+		m_Pins.RemoveAll(knockDownPins.Contains);
 
 		// 남은 핀 넘버.
 		var pins = new List<int>();
@@ -219,15 +217,15 @@ public class SinglePin100Controller : BaseGameController
 
 		m_UIPlay.SetRemainPins(pins);
 
-		m_MeScore.AddScore(m_CurFrame, pinsTemp.Count);
+		m_MeScore.AddScore(m_CurFrame, knockDownPins.Count);
 		var knockdown = m_MeScore.GetKnockDown(m_CurFrame);
 
 		if (knockdown == BowlingScore.KnockDown.Normal)
 		{
-			SingletonMonoBehaviour<UIViewManager>.Instance.Common.ShowKnockDownPIns(pinsTemp.Count);
+			SingletonMonoBehaviour<UIViewManager>.Instance.Common.ShowKnockDownPIns(knockDownPins.Count);
 		}
 
-		if (pinsTemp.Count > 0)
+		if (knockDownPins.Count > 0)
 		{
 			SingletonMonoBehaviour<SoundManager>.Instance.PlayOneShot("se_totalscore", 1f);
 		}
@@ -318,16 +316,16 @@ public class SinglePin100Controller : BaseGameController
 
 	void CreateSinglePins()
 	{
-		var pos = GetPin100Positions();
+		var positions = GetPin100Positions();
 
-		for (int i = 0; i < pos.Count; i++)
+		for (int i = 0; i < positions.Count; i++)
 		{
 			var prefab = SingletonMonoBehaviour<ResourceManager>.Instance.LoadPrefab("Pin/Item_Pin_01");
-			var pin = Instantiate(prefab, pos[i], Quaternion.identity);
-			var script = pin.GetComponent<PinController>();
-			script.PinNumber = i + 1;
-			script.Init();
-			m_Pins.Add(script);
+			var pin = Instantiate(prefab, positions[i], Quaternion.identity);
+			var pinController = pin.GetComponent<PinController>();
+			pinController.PinNumber = i + 1;
+			pinController.Init();
+			m_Pins.Add(pinController);
 		}
 	}
 

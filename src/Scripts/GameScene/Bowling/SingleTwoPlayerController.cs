@@ -106,8 +106,8 @@ public class SingleTwoPlayerController : BaseGameController
 
     public override void StartGame(int id)
     {
-        var run = this.gameObject.AddComponent<MonsterLove.StateMachine.StateMachineRunner>();
-        m_Fsm = run.Initialize<BaseGameController.State>(this);
+        var runner = this.gameObject.AddComponent<MonsterLove.StateMachine.StateMachineRunner>();
+        m_Fsm = runner.Initialize<BaseGameController.State>(this);
 
         m_MeScore.Init(m_TotalFrame, 10);
 
@@ -231,8 +231,8 @@ public class SingleTwoPlayerController : BaseGameController
             m_BallController = null;
         }
 
-        var balPrefab = SingletonMonoBehaviour<ResourceManager>.Instance.LoadAndInstantiate("Ball/" + ball.ItemTable.ResourceName);
-        m_BallController = balPrefab.GetComponent<BallController>();
+        var ballObj = SingletonMonoBehaviour<ResourceManager>.Instance.LoadAndInstantiate("Ball/" + ball.ItemTable.ResourceName);
+        m_BallController = ballObj.GetComponent<BallController>();
 
         if (lane.ItemTable != null)
         {
@@ -318,8 +318,8 @@ public class SingleTwoPlayerController : BaseGameController
 
     private void OpponetTurnWaiting_Update()
     {
-        bool hit = UpdateInput();
-        if (hit)
+        bool isSwipe = UpdateInput();
+        if (isSwipe)
         {
             m_UIPlay.ShowTimer(false, true);
             m_Fsm.ChangeState(State.Rolling);
@@ -338,8 +338,8 @@ public class SingleTwoPlayerController : BaseGameController
 
     private void UserInput_Update()
     {
-        bool hit = UpdateInput();
-        if (hit)
+        bool isSwipe = UpdateInput();
+        if (isSwipe)
         {
             m_UIPlay.ShowTimer(false, true);
             m_Fsm.ChangeState(State.Rolling);
@@ -356,8 +356,6 @@ public class SingleTwoPlayerController : BaseGameController
     {
         m_UIPlay.score.SetActive(false);
         m_CameraController.Shot(m_BallController.transform);
-
-        var option = SingletonMonoBehaviour<AppManager>.Instance.User.option;
 
         InitSpin();
     }
