@@ -49,10 +49,10 @@ public class UITwoPlayerResult : UIView
 
 	public void SetResult(BowlingScore player1,BowlingScore player2)
     {
-        SaveStep(player1, player2);
+        ShowStep(player1, player2);
     }
 
-    void SaveStep(BowlingScore player1, BowlingScore player2)
+    void ShowStep(BowlingScore player1, BowlingScore player2)
     {
         StartCoroutine(CoShowStep(player1, player2));
     }

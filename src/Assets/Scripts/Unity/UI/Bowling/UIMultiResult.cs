@@ -245,7 +245,7 @@ public class UIMultiResult : UIView, IConnectionCallbacks
                 .DOPunchPosition(Vector3.up * 15, 0.15f, 10, 1.0f, false)
                 .SetLoops(7);
 
-            var eft = DOVirtual.Float(m_MultiTable.fee * 2, 0, 1, (value) =>
+            DOVirtual.Float(m_MultiTable.fee * 2, 0, 1, (value) =>
             {
                 totalFee.text = UtilString.GetComma((long)value);
             })
@@ -264,7 +264,7 @@ public class UIMultiResult : UIView, IConnectionCallbacks
                 .DOPunchPosition(Vector3.up * 15, 0.15f, 10, 1.0f, false)
                 .SetLoops(7);
 
-            var eft = DOVirtual.Float(m_MultiTable.fee * 2, 0, 1, (value) =>
+            DOVirtual.Float(m_MultiTable.fee * 2, 0, 1, (value) =>
             {
                 totalFee.text = UtilString.GetComma((long)value);
             })
@@ -283,7 +283,7 @@ public class UIMultiResult : UIView, IConnectionCallbacks
                 .DOPunchPosition(Vector3.up * 15, 0.15f, 10, 1.0f, false)
                 .SetLoops(7);
 
-            var eft = DOVirtual.Float(m_MultiTable.fee * 2, 0, 1, (value) =>
+            DOVirtual.Float(m_MultiTable.fee * 2, 0, 1, (value) =>
             {
                 totalFee.text = UtilString.GetComma((long)value);
             })
@@ -388,15 +388,15 @@ public class UIMultiResult : UIView, IConnectionCallbacks
         }
         else
         {
-            Action action1 = () =>
+            Action onOk = () =>
             {
                 SingletonMonoBehaviour<UIViewManager>.Instance.RemoveAll();
                 SingletonMonoBehaviour<UIViewManager>.Instance.Bottom.SetCategory(UIBottom.Category.Shop);
                 SingletonMonoBehaviour<AppManager>.Instance.GotoLobby();
             };
-            Action action2 = () => { };
+            Action onCancel = () => { };
 
-            SingletonMonoBehaviour<UIViewManager>.Instance.ShowGoldMessageBox(action1, action2);
+            SingletonMonoBehaviour<UIViewManager>.Instance.ShowGoldMessageBox(onOk, onCancel);
         }
     }
     private bool m_IsForceDisconnect = false;
@@ -407,7 +407,7 @@ public class UIMultiResult : UIView, IConnectionCallbacks
         {
             if (SingletonMonoBehaviour<UIViewManager>.Instance.GetFrontView().GetType() == typeof(UIMultiResult))
             {
-                Action action = () =>
+                Action ok = () =>
                 {
                     SingletonMonoBehaviour<UIViewManager>.Instance.RemoveAll();
                     SingletonMonoBehaviour<UIViewManager>.Instance.PushView(typeof(UILobby));
@@ -423,7 +423,7 @@ public class UIMultiResult : UIView, IConnectionCallbacks
                     }
                 };
                 Action cancel = () => { };
-                SingletonMonoBehaviour<UIViewManager>.Instance.ShowMessageBox(UtilLocal.Get(199), UtilLocal.Get(76), action, cancel);
+                SingletonMonoBehaviour<UIViewManager>.Instance.ShowMessageBox(UtilLocal.Get(199), UtilLocal.Get(76), ok, cancel);
             }
             else
             {
