@@ -139,12 +139,12 @@ public class UIEquipInGame : UIView
         {
             if (ownItems[i].ItemTable != null && ownItems[i].Piece >= ownItems[i].ItemTable.Piece)
             {
-                GameObject gameObject = m_ItemPool.Spawn();
-                gameObject.transform.localScale = Vector3.one;
+                GameObject itemObject = m_ItemPool.Spawn();
+                itemObject.transform.localScale = Vector3.one;
                 bool isEquip = user.inventory.IsEquip(ownItems[i].Id);
-                gameObject.transform.SetParent(ItemParent);
+                itemObject.transform.SetParent(ItemParent);
 
-                SetOwnItem(gameObject.GetComponent<UIEquipItem>(), ownItems[i], isEquip);
+                SetOwnItem(itemObject.GetComponent<UIEquipItem>(), ownItems[i], isEquip);
             }
         }
 

@@ -17,10 +17,10 @@ public class UIGameRoulette : UIRoulette {
     public static UIGameRoulette create( GameObject parent, System.Action callback, System.Action x2Callback)
     {
         UIGameRoulette.OnX2 = x2Callback;
-        GameObject g = Instantiate(Resources.Load("Roulette/Prefab/UIGameRoulette"), Vector3.zero, Quaternion.identity) as GameObject;
-        g.transform.SetParent(parent.transform);
-        g.transform.localScale = Vector3.one;
-        UIGameRoulette result = g.GetComponent<UIGameRoulette>();
+        GameObject rouletteObject = Instantiate(Resources.Load("Roulette/Prefab/UIGameRoulette"), Vector3.zero, Quaternion.identity) as GameObject;
+        rouletteObject.transform.SetParent(parent.transform);
+        rouletteObject.transform.localScale = Vector3.one;
+        UIGameRoulette result = rouletteObject.GetComponent<UIGameRoulette>();
         List<int> itemIds = new List<int>() { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17 };
         result.initialize(itemIds, callback);
 

@@ -17,8 +17,8 @@ public class UISinglePlayScore : MonoBehaviour
     {
         for (int i=0; i < m_RootFrames.transform.childCount; i++)
             {
-                Transform go = m_RootFrames.transform.GetChild(i);
-                Destroy(go.gameObject);
+                Transform child = m_RootFrames.transform.GetChild(i);
+                Destroy(child.gameObject);
             }
         m_Frames.Clear();
 
@@ -31,13 +31,13 @@ public class UISinglePlayScore : MonoBehaviour
                     SingletonMonoBehaviour<ResourceManager>.Instance.Instantiate(m_FirstFramePrefab,
                         m_RootFrames.transform, false);
                 inst.SetActive(true);
-                Frame temp = new Frame();
-                temp.CurFrame = UtilFind.GetComponentInChildren<Text>(inst, "FrameNum");
-                temp.PlayNotice = UtilFind.GetGameObjectInChildren(inst, "PlayNotice");
-                temp.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore1"));
-                temp.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore2"));
-                temp.Score = UtilFind.GetComponentInChildren<Text>(inst, "TotalScore");
-                m_Frames.Add(temp);
+                Frame frame = new Frame();
+                frame.CurFrame = UtilFind.GetComponentInChildren<Text>(inst, "FrameNum");
+                frame.PlayNotice = UtilFind.GetGameObjectInChildren(inst, "PlayNotice");
+                frame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore1"));
+                frame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore2"));
+                frame.Score = UtilFind.GetComponentInChildren<Text>(inst, "TotalScore");
+                m_Frames.Add(frame);
             }
             else
             {
@@ -45,14 +45,14 @@ public class UISinglePlayScore : MonoBehaviour
                     SingletonMonoBehaviour<ResourceManager>.Instance.Instantiate(m_LastFramePrefab,
                         m_RootFrames.transform, false);
                 inst.SetActive(true);
-                Frame temp = new Frame();
-                temp.CurFrame = UtilFind.GetComponentInChildren<Text>(inst, "FrameNum");
-                temp.PlayNotice = UtilFind.GetGameObjectInChildren(inst, "PlayNotice");
-                temp.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore1"));
-                temp.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore2"));
-                temp.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore3"));
-                temp.Score = UtilFind.GetComponentInChildren<Text>(inst, "TotalScore");
-                m_Frames.Add(temp);
+                Frame frame = new Frame();
+                frame.CurFrame = UtilFind.GetComponentInChildren<Text>(inst, "FrameNum");
+                frame.PlayNotice = UtilFind.GetGameObjectInChildren(inst, "PlayNotice");
+                frame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore1"));
+                frame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore2"));
+                frame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore3"));
+                frame.Score = UtilFind.GetComponentInChildren<Text>(inst, "TotalScore");
+                m_Frames.Add(frame);
             }
                 
         }

@@ -23,27 +23,27 @@ public class UISingleResultScore : MonoBehaviour
                     inst =
                         SingletonMonoBehaviour<ResourceManager>.Instance.Instantiate(m_FirstFramePrefab,
                             m_RootFrames.transform, false);
-                    Frame temp = new Frame();
-                    temp.CurFrame = UtilFind.GetComponentInChildren<Text>(inst, "FrameNum");
-                    temp.PlayNotice = UtilFind.GetGameObjectInChildren(inst, "PlayNotice");
-                    temp.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore1"));
-                    temp.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore2"));
-                    temp.Score = UtilFind.GetComponentInChildren<Text>(inst, "TotalScore");
-                    m_Frames.Add(temp);
+                    Frame frame = new Frame();
+                    frame.CurFrame = UtilFind.GetComponentInChildren<Text>(inst, "FrameNum");
+                    frame.PlayNotice = UtilFind.GetGameObjectInChildren(inst, "PlayNotice");
+                    frame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore1"));
+                    frame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore2"));
+                    frame.Score = UtilFind.GetComponentInChildren<Text>(inst, "TotalScore");
+                    m_Frames.Add(frame);
                 }
                 else
                 {
                     inst =
                         SingletonMonoBehaviour<ResourceManager>.Instance.Instantiate(m_LastFramePrefab,
                             m_RootFrames.transform, false);
-                    Frame temp = new Frame();
-                    temp.CurFrame = UtilFind.GetComponentInChildren<Text>(inst, "FrameNum");
-                    temp.PlayNotice = UtilFind.GetGameObjectInChildren(inst, "PlayNotice");
-                    temp.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore1"));
-                    temp.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore2"));
-                    temp.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore3"));
-                    temp.Score = UtilFind.GetComponentInChildren<Text>(inst, "TotalScore");
-                    m_Frames.Add(temp);
+                    Frame frame = new Frame();
+                    frame.CurFrame = UtilFind.GetComponentInChildren<Text>(inst, "FrameNum");
+                    frame.PlayNotice = UtilFind.GetGameObjectInChildren(inst, "PlayNotice");
+                    frame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore1"));
+                    frame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore2"));
+                    frame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(inst, "DetailScore3"));
+                    frame.Score = UtilFind.GetComponentInChildren<Text>(inst, "TotalScore");
+                    m_Frames.Add(frame);
                 }
                 
             }

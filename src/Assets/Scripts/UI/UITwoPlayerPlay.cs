@@ -14,7 +14,7 @@ public class UITwoPlayerPlay : UIView
 
     UIGameTimer m_MeTimer;
     UIGameTimer m_OpponetTimer;
-    Coroutine m_ToastTop;
+    Coroutine m_ToastTopCoroutine;
 
     public override void ShowView()
     {
@@ -120,16 +120,16 @@ public class UITwoPlayerPlay : UIView
 
     public void ShowToastTop(string message)
     {
-        if (m_ToastTop != null)
-            SingletonMonoBehaviour<UIViewManager>.Instance.StopCoroutine(m_ToastTop);
-        m_ToastTop = SingletonMonoBehaviour<UIViewManager>.Instance.StartCoroutine(CoShowToastTop(message));
+        if (m_ToastTopCoroutine != null)
+            SingletonMonoBehaviour<UIViewManager>.Instance.StopCoroutine(m_ToastTopCoroutine);
+        m_ToastTopCoroutine = SingletonMonoBehaviour<UIViewManager>.Instance.StartCoroutine(CoShowToastTop(message));
     }
 
     IEnumerator CoShowToastTop(string message)
     {
         toastTop.gameObject.SetActive(true);
-        Text text01 = UtilFind.GetComponentInChildren<Text>(toastTop, "Message");
-        text01.text = message;
+        Text messageText = UtilFind.GetComponentInChildren<Text>(toastTop, "Message");
+        messageText.text = message;
         yield return new WaitForSeconds(2f);
         toastTop.gameObject.SetActive(false);
         yield return null;

@@ -81,28 +81,28 @@ public class UIScore : MonoBehaviour
         {
             for (int i = 0; i < frameCount; ++i)
             {
-                GameObject obj = null;
+                GameObject frameObject = null;
                 if (i < frameCount - 1)
                 {
-                    obj = SingletonMonoBehaviour<ResourceManager>.Instance.Instantiate(m_FirstFramePrefab, m_RootFrames.transform, false);
+                    frameObject = SingletonMonoBehaviour<ResourceManager>.Instance.Instantiate(m_FirstFramePrefab, m_RootFrames.transform, false);
                     var newFrame = new Frame();
-                    newFrame.CurFrame = UtilFind.GetComponentInChildren<Text>(obj, "FrameNum");
-                    newFrame.PlayNotice = UtilFind.GetGameObjectInChildren(obj, "PlayNotice");
-                    newFrame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(obj, "DetailScore1"));
-                    newFrame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(obj, "DetailScore2"));
-                    newFrame.CompleteScore = UtilFind.GetComponentInChildren<Text>(obj, "TotalScore");
+                    newFrame.CurFrame = UtilFind.GetComponentInChildren<Text>(frameObject, "FrameNum");
+                    newFrame.PlayNotice = UtilFind.GetGameObjectInChildren(frameObject, "PlayNotice");
+                    newFrame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(frameObject, "DetailScore1"));
+                    newFrame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(frameObject, "DetailScore2"));
+                    newFrame.CompleteScore = UtilFind.GetComponentInChildren<Text>(frameObject, "TotalScore");
                     m_Frames.Add(newFrame);
                 }
                 else
                 {
-                    obj = SingletonMonoBehaviour<ResourceManager>.Instance.Instantiate(m_LastFramePrefab, m_RootFrames.transform, false);
+                    frameObject = SingletonMonoBehaviour<ResourceManager>.Instance.Instantiate(m_LastFramePrefab, m_RootFrames.transform, false);
                     var newFrame = new Frame();
-                    newFrame.CurFrame = UtilFind.GetComponentInChildren<Text>(obj, "FrameNum");
-                    newFrame.PlayNotice = UtilFind.GetGameObjectInChildren(obj, "PlayNotice");
-                    newFrame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(obj, "DetailScore1"));
-                    newFrame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(obj, "DetailScore2"));
-                    newFrame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(obj, "DetailScore3"));
-                    newFrame.CompleteScore = UtilFind.GetComponentInChildren<Text>(obj, "TotalScore");
+                    newFrame.CurFrame = UtilFind.GetComponentInChildren<Text>(frameObject, "FrameNum");
+                    newFrame.PlayNotice = UtilFind.GetGameObjectInChildren(frameObject, "PlayNotice");
+                    newFrame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(frameObject, "DetailScore1"));
+                    newFrame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(frameObject, "DetailScore2"));
+                    newFrame.DetailScore.Add(UtilFind.GetComponentInChildren<Text>(frameObject, "DetailScore3"));
+                    newFrame.CompleteScore = UtilFind.GetComponentInChildren<Text>(frameObject, "TotalScore");
                     m_Frames.Add(newFrame);
                 }
             }

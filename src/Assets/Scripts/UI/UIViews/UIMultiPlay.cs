@@ -13,7 +13,7 @@ public class UIMultiPlay : UIView
     public GameObject itemChange;
     UIGameTimer m_MeTimer;
     UIGameTimer m_OpponetTimer;
-    Coroutine m_ToastTop;
+    Coroutine m_ToastTopCoroutine;
 
     public Action OnItemChanged;
     public Action OnCancecl;
@@ -137,15 +137,15 @@ public class UIMultiPlay : UIView
 
     public void ShowToastTop(string message)
     {
-        if (m_ToastTop != null)
-            SingletonMonoBehaviour<UIViewManager>.Instance.StopCoroutine(m_ToastTop);
-        m_ToastTop = SingletonMonoBehaviour<UIViewManager>.Instance.StartCoroutine(CoShowToastTop(message));
+        if (m_ToastTopCoroutine != null)
+            SingletonMonoBehaviour<UIViewManager>.Instance.StopCoroutine(m_ToastTopCoroutine);
+        m_ToastTopCoroutine = SingletonMonoBehaviour<UIViewManager>.Instance.StartCoroutine(CoShowToastTop(message));
     }
     System.Collections.IEnumerator CoShowToastTop(string message)
     {
         toastTop.gameObject.SetActive(true);
-        Text text01 = UtilFind.GetComponentInChildren<Text>(toastTop, "Message");
-        text01.text = message;
+        Text messageText = UtilFind.GetComponentInChildren<Text>(toastTop, "Message");
+        messageText.text = message;
         yield return new WaitForSeconds(2.0f);
         toastTop.gameObject.SetActive(false);
         yield return null;
@@ -158,8 +158,8 @@ public class UIMultiPlay : UIView
     System.Collections.IEnumerator CoShowToastWarningOpponetTurn(Vector3 pos)
     {
         toastWarningOpponetTurn.gameObject.SetActive(true);
-        Text text01 = UtilFind.GetComponentInChildren<Text>(toastWarningOpponetTurn, "Message");
-        text01.text = UtilLocal.Get(118);
+        Text messageText = UtilFind.GetComponentInChildren<Text>(toastWarningOpponetTurn, "Message");
+        messageText.text = UtilLocal.Get(118);
         yield return new WaitForSeconds(0.5f);
         toastWarningOpponetTurn.gameObject.SetActive(false);
         yield return null;

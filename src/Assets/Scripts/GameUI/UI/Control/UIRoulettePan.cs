@@ -109,8 +109,7 @@ public class UIRoulettePan : MonoBehaviour
         dir.Normalize();
 
         // YZ
-        float a = Vector3.Angle(Vector3.up, dir);
-        m_arrowAngle = a;
+        m_arrowAngle = Vector3.Angle(Vector3.up, dir);
     }
 
     /// <summary>

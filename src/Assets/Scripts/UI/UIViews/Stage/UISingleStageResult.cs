@@ -36,8 +36,8 @@ public class UISingleStageResult : UIView
 
     public override void ShowViewFirst()
     {
-        User userInfo = AppManager.Instance.User;
-        UIViewManager.Instance.Top.SetUser(userInfo);
+        User user = AppManager.Instance.User;
+        UIViewManager.Instance.Top.SetUser(user);
     }
 
     public override void ShowView()
@@ -344,15 +344,15 @@ public class UISingleStageResult : UIView
         // 스테이지 목표점수 등록.
         // --------------------------------------------
         List<int> rewardList = m_StageTable.GetRewards();
-        List<int> tmpGoalList = new List<int>();
-        tmpGoalList.Add(Stage.StageManager.Instance.curStageData.goalTotalScore);
-        tmpGoalList.Add(Stage.StageManager.Instance.curStageData.goalTotalScore2);
-        tmpGoalList.Add(Stage.StageManager.Instance.curStageData.goalTotalScore3);
+        List<int> goalScores = new List<int>();
+        goalScores.Add(Stage.StageManager.Instance.curStageData.goalTotalScore);
+        goalScores.Add(Stage.StageManager.Instance.curStageData.goalTotalScore2);
+        goalScores.Add(Stage.StageManager.Instance.curStageData.goalTotalScore3);
 
         // --------------------------------------------
         // 별 날리기. 목표점수 날리기. 보상 날리기.
         // --------------------------------------------
-        stageGoal.Init(tmpGoalList[0], tmpGoalList[1], tmpGoalList[2]);
+        stageGoal.Init(goalScores[0], goalScores[1], goalScores[2]);
         stageGoal.SetGoal(meScore.TotalScore, (meScore.Frames.Count*30));
         stageGoal.gameObject.SetActive(false);
         stageGoal.SetReward(rewardList);
@@ -369,7 +369,7 @@ public class UISingleStageResult : UIView
         user.stagePlay.AddStar(m_StageTable.id, Mathf.Max(getStar - curStar, 0));
         // --------------------------------------------
 
-        if(meScore.TotalScore >= tmpGoalList[0])                     // 성공.
+        if(meScore.TotalScore >= goalScores[0])                     // 성공.
         {
             tryResult.text = UtilLocal.Get(274);
             bool isLevelUp = false;

@@ -39,15 +39,15 @@ public class UIStageList : UIView
         base.gameObject.SetActive(true);
 
         UpdatePlayPoint();
-        UIStageItem updateAll = UpdateAll();
-        if (updateAll != null)
+        UIStageItem curStageItem = UpdateAll();
+        if (curStageItem != null)
         {
             User user = AppManager.Instance.User;
-            RectTransform component = updateAll.transform.GetComponent<RectTransform>();
+            RectTransform curStageRect = curStageItem.transform.GetComponent<RectTransform>();
 
             int stageMax = TableManager.Instance.GetMaxStage();
 
-            int progressIndex = Mathf.CeilToInt(updateAll.stageNum / 3f);
+            int progressIndex = Mathf.CeilToInt(curStageItem.stageNum / 3f);
             int maxIndex = Mathf.CeilToInt(stageMax / 3f);
 
             if (progressIndex < maxIndex)
@@ -76,7 +76,7 @@ public class UIStageList : UIView
             }
             else
             {
-                ensureVisible.CenterOnItem(component);
+                ensureVisible.CenterOnItem(curStageRect);
             }
         }
     }
@@ -89,8 +89,8 @@ public class UIStageList : UIView
     private void UpdatePlayPoint()
     {
         User user = AppManager.Instance.User;
-        int num = (int)TableManager.Instance.GetCommon(CommonId.StagePlayPointMax);
-        this.playPoint.text = user.stagePlay.playPoint + "/" + num.ToString();
+        int playPointMax = (int)TableManager.Instance.GetCommon(CommonId.StagePlayPointMax);
+        this.playPoint.text = user.stagePlay.playPoint + "/" + playPointMax.ToString();
     }
 
     private void OnStageClick(int stageNum)
@@ -133,10 +133,10 @@ public class UIStageList : UIView
             user.info.Gold += stageTable.count;
             AppManager.Instance.SaveLocalData(null);
 
-            var uistageItem = FindStage(stageTable.id);
-            if(uistageItem != null)
+            var stageItem = FindStage(stageTable.id);
+            if(stageItem != null)
             {
-                UIViewManager.Instance.Top.ShowGoldMove(stageTable.count, uistageItem.transform.position);
+                UIViewManager.Instance.Top.ShowGoldMove(stageTable.count, stageItem.transform.position);
             }
         }
         else if (stageTable.rewardItem == ItemType.Heart)
@@ -341,8 +341,8 @@ public class UIStageList : UIView
     private void Update()
     {
         StagePlay stagePlay = AppManager.Instance.User.stagePlay;
-        int num = (int)TableManager.Instance.GetCommon(CommonId.StagePlayPointMax);
-        if (stagePlay.playPoint < num)
+        int playPointMax = (int)TableManager.Instance.GetCommon(CommonId.StagePlayPointMax);
+        if (stagePlay.playPoint < playPointMax)
         {
             this.playPointRegenTimeRoot.SetActive(true);
             TimeSpan playPointRegenLeftTime = stagePlay.GetPlayPointRegenLeftTime();
@@ -359,7 +359,7 @@ public class UIStageList : UIView
     private UIStageItem UpdateAll()
     {
         User user = AppManager.Instance.User;
-        UIStageItem uistageItem = null;
+        UIStageItem curStageItem = null;
         this.curPlayMark.SetActive(false);
         for (int i = 0; i < this.stages.Count; i++)
         {
@@ -397,7 +397,7 @@ public class UIStageList : UIView
                 this.curPlayMark.transform.localPosition = Vector3.zero;
                 this.curPlayMark.SetActive(true);
                 this.stages[i].button.interactable = true;
-                uistageItem = this.stages[i];
+                curStageItem = this.stages[i];
             }
             else
             {
@@ -439,11 +439,11 @@ public class UIStageList : UIView
                 this.stages[i].rewardReceiveNotice.SetActive(false);
             }
         }
-        if (uistageItem == null)
+        if (curStageItem == null)
         {
-            uistageItem = this.stages[this.stages.Count - 1];
+            curStageItem = this.stages[this.stages.Count - 1];
         }
-        return uistageItem;
+        return curStageItem;
     }
 
     public void FindStagesInEditor()
@@ -454,8 +454,8 @@ public class UIStageList : UIView
         for (int i = 0; i < tokens.Length; ++i)
         {
             var pos = tokens[i].transform.position;
-            var temp = GameObject.Instantiate(stagePrefab, tokens[i].transform.parent);
-            temp.transform.position = pos;
+            var stageObject = GameObject.Instantiate(stagePrefab, tokens[i].transform.parent);
+            stageObject.transform.position = pos;
         }
 
         for (int i = 0; i < tokens.Length; ++i)

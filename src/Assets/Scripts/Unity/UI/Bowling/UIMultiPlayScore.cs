@@ -103,33 +103,33 @@ public class UIMultiPlayScore : MonoBehaviour
                     frameObject = SingletonMonoBehaviour<ResourceManager>.Instance.Instantiate(m_FirstFramePrefab, m_RootFrames.transform, false);
                     frameObject.SetActive(true);
 
-                    var frame1 = new Frame();
-                    frame1.PlayNotice = frameObject.GetGameObjectInChildren("PlayNotice");
-                    frame1.DetailScore.Add(frameObject.GetComponentInChildren<Text>("DetailScore1"));
-                    frame1.DetailScore.Add(frameObject.GetComponentInChildren<Text>("DetailScore2"));
-                    frame1.Score = frameObject.GetComponentInChildren<Text>("TotalScore");
+                    var frame = new Frame();
+                    frame.PlayNotice = frameObject.GetGameObjectInChildren("PlayNotice");
+                    frame.DetailScore.Add(frameObject.GetComponentInChildren<Text>("DetailScore1"));
+                    frame.DetailScore.Add(frameObject.GetComponentInChildren<Text>("DetailScore2"));
+                    frame.Score = frameObject.GetComponentInChildren<Text>("TotalScore");
                     if (owner != null)
                     {
                         owner.AddFrameNum(frameObject.GetComponentInChildren<Text>("FrameNum"));
                     }
-                    m_Frames.Add(frame1);
+                    m_Frames.Add(frame);
                 }
                 else
                 {
                     frameObject = SingletonMonoBehaviour<ResourceManager>.Instance.Instantiate(m_LastFramePrefab, m_RootFrames.transform, false);
                     frameObject.SetActive(true);
 
-                    var frame2 = new Frame();
-                    frame2.PlayNotice = frameObject.GetGameObjectInChildren("PlayNotice");
-                    frame2.DetailScore.Add(frameObject.GetComponentInChildren<Text>("DetailScore1"));
-                    frame2.DetailScore.Add(frameObject.GetComponentInChildren<Text>("DetailScore2"));
-                    frame2.DetailScore.Add(frameObject.GetComponentInChildren<Text>("DetailScore3"));
-                    frame2.Score = frameObject.GetComponentInChildren<Text>("TotalScore");
+                    var frame = new Frame();
+                    frame.PlayNotice = frameObject.GetGameObjectInChildren("PlayNotice");
+                    frame.DetailScore.Add(frameObject.GetComponentInChildren<Text>("DetailScore1"));
+                    frame.DetailScore.Add(frameObject.GetComponentInChildren<Text>("DetailScore2"));
+                    frame.DetailScore.Add(frameObject.GetComponentInChildren<Text>("DetailScore3"));
+                    frame.Score = frameObject.GetComponentInChildren<Text>("TotalScore");
                     if (owner != null)
                     {
                         owner.AddFrameNum(frameObject.GetComponentInChildren<Text>("FrameNum"));
                     }
-                    m_Frames.Add(frame2);
+                    m_Frames.Add(frame);
                 }
             }
 
@@ -175,8 +175,7 @@ public class UIMultiPlayScore : MonoBehaviour
             {
                 if (m_OldScore != score.TotalScore)
                 {
-                    var transform = m_TotalScore.transform;
-                    transform
+                    m_TotalScore.transform
                         .DOPunchPosition(Vector3.up * 13.0f, 0.1f, 10, 1.0f, false)
                         .SetLoops(5);
 
