@@ -39,13 +39,13 @@ public class UIEquipItem : MonoBehaviour
     public GameObject equiped;
     public GameObject canEquip;
 
-    public void SetQualtity(ItemQuality qualtity)
+    public void SetQuality(ItemQuality quality)
     {
         for (int i = 0; i < qualties.Count; ++i)
         {
             for (int k = 0; k < qualties[i].items.Count; ++k)
             {
-                if (i == (int)qualtity)
+                if (i == (int)quality)
                 {
                     qualties[i].items[k].SetActive(true);
                     qualties[i].ownPieceGauage.gameObject.SetActive(true);
@@ -59,13 +59,13 @@ public class UIEquipItem : MonoBehaviour
         }
     }
 
-    public void SetCompleteAmount(ItemQuality qualtity, float piece, float max)
+    public void SetCompleteAmount(ItemQuality quality, float piece, float max)
     {
         for (int i = 0; i < qualties.Count; ++i)
         {
             for (int k = 0; k < qualties[i].items.Count; ++k)
             {
-                if (i == (int)qualtity)
+                if (i == (int)quality)
                 {
                     qualties[i].items[k].SetActive(true);
                     qualties[i].ownPieceGauage.fillAmount = piece / max;
@@ -82,7 +82,7 @@ public class UIEquipItem : MonoBehaviour
     {
         if (item != null)
         {
-            SetQualtity(item.ItemTable.Quality);
+            SetQuality(item.ItemTable.Quality);
             SetCompleteAmount(item.ItemTable.Quality, item.Piece, item.ItemTable.Piece);
 
             ownPieceCount.text = item.Piece.ToString() + "/" + item.ItemTable.Piece.ToString();
@@ -95,7 +95,7 @@ public class UIEquipItem : MonoBehaviour
     {
         if (saleItem != null)
         {
-            SetQualtity(saleItem.GetItemTable().Quality);
+            SetQuality(saleItem.GetItemTable().Quality);
             SetCompleteAmount(saleItem.GetItemTable().Quality, saleItem.GetOwnPiece(), saleItem.GetItemTable().Piece);
 
             ownPieceCount.text = saleItem.GetOwnPiece().ToString() + "/" + saleItem.GetItemTable().Piece.ToString();

@@ -76,17 +76,17 @@ public class UICommon : MonoBehaviour
         yield return null;
     }
 
-    public void ShowKnockDownPIns(int pinCount)
+    public void ShowKnockDownPins(int pinCount)
     {
         if(pinCount == 0)
         {
             return;
         }
 
-        StartCoroutine(CoShowKnockDownPIns(pinCount));
+        StartCoroutine(CoShowKnockDownPins(pinCount));
     }
 
-    IEnumerator CoShowKnockDownPIns(int pinCount)
+    IEnumerator CoShowKnockDownPins(int pinCount)
     {
         FallDownPinCount.Root.SetActive(true);
         FallDownPinCount.PinCount.text = "x" + pinCount;

@@ -10,11 +10,11 @@ public class UIBoxOpenResultItem : MonoBehaviour
     public List<GameObject> qualityBacks;
     public List<GameObject> qualityTexts;
 
-    public void SetQualtity(ItemQuality qualtity)
+    public void SetQuality(ItemQuality quality)
     {
         for (int i = 0; i < qualityBacks.Count; i++)
         {
-            if (i == (int)qualtity)
+            if (i == (int)quality)
             {
                 qualityBacks[i].SetActive(true);
             }
@@ -25,7 +25,7 @@ public class UIBoxOpenResultItem : MonoBehaviour
         }
         for (int i = 0; i < qualityTexts.Count; i++)
         {
-            if (i == (int)qualtity)
+            if (i == (int)quality)
             {
                 qualityTexts[i].SetActive(true);
             }

@@ -18,11 +18,11 @@ public class UIBoxOpenShowItem : MonoBehaviour
 
     public GameObject itemDeailRoot;
     
-    public void SetQualtity(ItemQuality qualtity)
+    public void SetQuality(ItemQuality quality)
     {
         for(int i = 0; i < qualityBacks.Count; ++i)
         {
-            if(i == (int)qualtity)
+            if(i == (int)quality)
             {
                 qualityBacks[i].SetActive(true);
                 qualityFronts[i].SetActive(true);
@@ -34,7 +34,7 @@ public class UIBoxOpenShowItem : MonoBehaviour
         }
         for (int i = 0; i < qualityTexts.Count; ++i)
         {
-            if (i == (int)qualtity)
+            if (i == (int)quality)
             {
                 qualityTexts[i].SetActive(true);
             }
@@ -45,19 +45,19 @@ public class UIBoxOpenShowItem : MonoBehaviour
             }
         }
 
-        if(qualtity == ItemQuality.Normal)
+        if(quality == ItemQuality.Normal)
         {
             bigQuality.text = UtilLocal.Get(153);
             bigQuality.color = Item.ColorNormal;
-        } else if(qualtity == ItemQuality.Rare)
+        } else if(quality == ItemQuality.Rare)
         {
             bigQuality.text = UtilLocal.Get(154);
             bigQuality.color = Item.ColorRare;
-        } else if (qualtity == ItemQuality.Epic)
+        } else if (quality == ItemQuality.Epic)
         {
             bigQuality.text = UtilLocal.Get(155);
             bigQuality.color = Item.ColorEpic;
-        } else if (qualtity == ItemQuality.Legend)
+        } else if (quality == ItemQuality.Legend)
         {
             bigQuality.text = UtilLocal.Get(156);
             bigQuality.color = Item.ColorLegend;

@@ -382,7 +382,7 @@ public class SingleStageController : BaseGameController
 
 		BowlingScore.KnockDown knockDown = m_MeScore.GetKnockDown (m_CurFrame);
 		if (knockDown == BowlingScore.KnockDown.Nothing) {
-			SingletonMonoBehaviour<UIViewManager>.Instance.Common.ShowKnockDownPIns (removePins.Count);
+			SingletonMonoBehaviour<UIViewManager>.Instance.Common.ShowKnockDownPins (removePins.Count);
 		}
 
 		m_Fsm.ChangeState (State.RollFinish);

@@ -222,7 +222,7 @@ public class SinglePin100Controller : BaseGameController
 
 		if (knockdown == BowlingScore.KnockDown.Normal)
 		{
-			SingletonMonoBehaviour<UIViewManager>.Instance.Common.ShowKnockDownPIns(knockDownPins.Count);
+			SingletonMonoBehaviour<UIViewManager>.Instance.Common.ShowKnockDownPins(knockDownPins.Count);
 		}
 
 		if (knockDownPins.Count > 0)

@@ -117,7 +117,7 @@ public class UIMessageBoxDaySale : UIView
             equipItem.icon.sprite = ResourceManager.Instance.GetSprite(m_SaleItem.GetItemTable().IconName);
             equipItem.itemName.text = UtilLocal.Get(m_SaleItem.GetItemTable().ItemName);
             equipItem.ownPieceCount.text = m_SaleItem.GetOwnPiece().ToString() + "/" + m_SaleItem.GetItemTable().Piece.ToString();
-            equipItem.SetQualtity(m_SaleItem.GetItemTable().Quality);
+            equipItem.SetQuality(m_SaleItem.GetItemTable().Quality);
             equipItem.SetCompleteAmount(m_SaleItem.GetItemTable().Quality, m_SaleItem.GetOwnPiece(), m_SaleItem.GetItemTable().Piece);
 
             option.gameObject.SetActive(true);

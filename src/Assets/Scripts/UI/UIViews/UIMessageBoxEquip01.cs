@@ -62,7 +62,7 @@ public class UIMessageBoxEquip01 : UIView
         equipItem.icon.sprite = SingletonMonoBehaviour<ResourceManager>.Instance.GetSprite(item.ItemTable.IconName);
         equipItem.itemName.text = UtilLocal.Get(item.ItemTable.ItemName);
         equipItem.ownPieceCount.text = item.Piece.ToString() + "/" + item.ItemTable.Piece.ToString();
-        equipItem.SetQualtity(item.ItemTable.Quality);
+        equipItem.SetQuality(item.ItemTable.Quality);
         equipItem.SetCompleteAmount(item.ItemTable.Quality, item.Piece, item.ItemTable.Piece);
 
         this.itemName.text = UtilLocal.Get(item.ItemTable.ItemName);

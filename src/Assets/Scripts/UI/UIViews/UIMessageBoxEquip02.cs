@@ -62,7 +62,7 @@ public class UIMessageBoxEquip02 : UIView
         equipItem.icon.sprite = SingletonMonoBehaviour<ResourceManager>.Instance.GetSprite(item.ItemTable.IconName);
         equipItem.itemName.text = UtilLocal.Get(item.ItemTable.ItemName);
         equipItem.ownPieceCount.text = item.Piece.ToString() + "/" + item.ItemTable.Piece.ToString();
-        equipItem.SetQualtity(item.ItemTable.Quality);
+        equipItem.SetQuality(item.ItemTable.Quality);
         equipItem.SetCompleteAmount(item.ItemTable.Quality, item.Piece, item.ItemTable.Piece);
 
 
@@ -96,7 +96,7 @@ public class UIMessageBoxEquip02 : UIView
         equipItem.icon.sprite = SingletonMonoBehaviour<ResourceManager>.Instance.GetSprite(itemTable.IconName);
         equipItem.itemName.text = UtilLocal.Get(itemTable.ItemName);
         equipItem.ownPieceCount.text = "0" + "/" + itemTable.Piece.ToString();
-        equipItem.SetQualtity(itemTable.Quality);
+        equipItem.SetQuality(itemTable.Quality);
         equipItem.SetCompleteAmount(itemTable.Quality, 0f, itemTable.Piece);
 
         this.itemName.text = UtilLocal.Get(itemTable.ItemName);

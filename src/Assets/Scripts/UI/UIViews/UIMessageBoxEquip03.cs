@@ -46,7 +46,7 @@ public class UIMessageBoxEquip03 : UIView
         equipItem.icon.sprite = SingletonMonoBehaviour<ResourceManager>.Instance.GetSprite(item.ItemTable.IconName);
         equipItem.itemName.text = UtilLocal.Get(item.ItemTable.ItemName);
         equipItem.ownPieceCount.text = item.Piece.ToString() + "/" + item.ItemTable.Piece.ToString();
-        equipItem.SetQualtity(item.ItemTable.Quality);
+        equipItem.SetQuality(item.ItemTable.Quality);
         equipItem.SetCompleteAmount(item.ItemTable.Quality, item.Piece, item.ItemTable.Piece);
 
         this.itemName.text = UtilLocal.Get(item.ItemTable.ItemName);

@@ -56,7 +56,7 @@ public class UIMultiPlay : UIView
     public void SetPins(System.Collections.Generic.IList<int> remainPinNumbers, int knockDownCount)
     {
         pin.SetRemainPins(remainPinNumbers);
-        SingletonMonoBehaviour<UIViewManager>.Instance.Common.ShowKnockDownPIns(knockDownCount);
+        SingletonMonoBehaviour<UIViewManager>.Instance.Common.ShowKnockDownPins(knockDownCount);
     }
 
     public void SetMe(UserInfo userInfo)

@@ -19,7 +19,7 @@ public class UINativeAds : MonoBehaviour
     public GameObject callToActionRoot;
     public Text callToAction;
 
-    private const float RequetInterval = 8.0f;
+    private const float RequestInterval = 8.0f;
     private float m_ElapsedTime;
     private List<Sprite> m_Sprites = new List<Sprite>();     // 광고 응답으로 만든 스프라이트.
 
@@ -36,7 +36,7 @@ public class UINativeAds : MonoBehaviour
     private void LateUpdate()
     {
         m_ElapsedTime += Time.deltaTime;
-        if (m_ElapsedTime > RequetInterval)
+        if (m_ElapsedTime > RequestInterval)
         {
             RequestNativeAds();
             m_ElapsedTime = 0;
