@@ -144,12 +144,12 @@ public class UIEquip : UIView
 			{
 				if (ownItems[i].ItemTable != null)
 				{
-					GameObject gameObject = m_ItemPool.Spawn();
-					gameObject.transform.localScale = Vector3.one;
+					GameObject itemObject = m_ItemPool.Spawn();
+					itemObject.transform.localScale = Vector3.one;
 					bool isEquip = user.inventory.IsEquip(ownItems[i].Id);
-					gameObject.transform.SetParent(ItemParent);
+					itemObject.transform.SetParent(ItemParent);
 
-					SetOwnItem(gameObject.GetComponent<UIEquipItem>(), ownItems[i], isEquip);
+					SetOwnItem(itemObject.GetComponent<UIEquipItem>(), ownItems[i], isEquip);
 				}
 			}
 		}
@@ -160,10 +160,10 @@ public class UIEquip : UIView
 			{
 				if (nonOwnItems[i] != null)
 				{
-					GameObject gameObject = m_ItemPool.Spawn();
-					gameObject.transform.SetParent(ItemParent);
+					GameObject itemObject = m_ItemPool.Spawn();
+					itemObject.transform.SetParent(ItemParent);
 
-					SetNotOwnItem(gameObject.GetComponent<UIEquipItem>(), nonOwnItems[i]);			
+					SetNotOwnItem(itemObject.GetComponent<UIEquipItem>(), nonOwnItems[i]);			
 				}
 			}
 		}
@@ -212,7 +212,7 @@ public class UIEquip : UIView
 
 		scroll.icon.sprite = SingletonMonoBehaviour<ResourceManager>.Instance.GetSprite(item.ItemTable.IconName);
 		scroll.itemName.text = UtilLocal.Get(item.ItemTable.ItemName);
-		scroll.SetQualtity(item.ItemTable.Quality);
+		scroll.SetQuality(item.ItemTable.Quality);
 
 		if (item.Piece == item.ItemTable.Piece)
         {
@@ -271,7 +271,7 @@ public class UIEquip : UIView
 
 		scroll.icon.sprite = SingletonMonoBehaviour<ResourceManager>.Instance.GetSprite(itemTable.IconName);
 		scroll.itemName.text = UtilLocal.Get(itemTable.ItemName);
-		scroll.SetQualtity(itemTable.Quality);
+		scroll.SetQuality(itemTable.Quality);
 
 		scroll.ownPieceRoot.gameObject.SetActive(true);
 		scroll.SetCompleteAmount(itemTable.Quality, 0, itemTable.Piece);

@@ -193,7 +193,7 @@ public class UIEquipInGame : UIView
 
 		scroll.icon.sprite = SingletonMonoBehaviour<ResourceManager>.Instance.GetSprite(item.ItemTable.IconName);
 		scroll.itemName.text = UtilLocal.Get(item.ItemTable.ItemName);
-		scroll.SetQualtity(item.ItemTable.Quality);
+		scroll.SetQuality(item.ItemTable.Quality);
 
 		if (item.Piece == item.ItemTable.Piece)
 		{

@@ -92,9 +92,9 @@ public class UILobby : UIView
 
         // event day multi
         eventDayMultiButton.SetActive(false);
-        MultiTable multiTable3 = TableManager.Instance.GetMulti(100);
-        if(multiTable3 != null) {
-            if(user.info.Level >= multiTable3.limitLv) {
+        MultiTable eventDayMultiTable = TableManager.Instance.GetMulti(100);
+        if(eventDayMultiTable != null) {
+            if(user.info.Level >= eventDayMultiTable.limitLv) {
                 eventDayMultiButton.SetActive(true);
             }
         }

@@ -60,7 +60,7 @@ public class UIShop : UIView
 
 		for (int i = 0; i < shop.Boxes.Count; i++)
 		{
-			int n = shop.Boxes[i].Id;
+			int boxId = shop.Boxes[i].Id;
 			boxes[i].itemBox = shop.Boxes[i];
 			boxes[i].boxIcon.sprite = ResourceManager.Instance.GetSprite(shop.Boxes[i].BoxTable.iconName);
 			boxes[i].boxName.text = UtilLocal.Get(shop.Boxes[i].BoxTable.boxName);
@@ -71,7 +71,7 @@ public class UIShop : UIView
 			}
 
 			boxes[i].button.onClick.RemoveAllListeners();
-			boxes[i].button.onClick.AddListener(() => { OnBoxClick(n); });
+			boxes[i].button.onClick.AddListener(() => { OnBoxClick(boxId); });
 		}
 
 		List<GoldProduct> goldProducts = shop.GetGoldProducts();
@@ -170,7 +170,7 @@ public class UIShop : UIView
 			gameObject.SetActive(true);
 		}
 
-		StartCoroutine(CoBagdePositoinUpdate());
+		StartCoroutine(CoBadgePositionUpdate());
 	}
 
 	public void OnRestoreClick()
@@ -192,7 +192,7 @@ public class UIShop : UIView
 		}
 	}
 
-	private IEnumerator CoBagdePositoinUpdate()
+	private IEnumerator CoBadgePositionUpdate()
 	{
 		yield return new WaitForSeconds(0.1f);
 

@@ -46,7 +46,7 @@ public class UITwoPlayerPlay : UIView
     {
         pin.SetRemainPins(remainPinNumbers);
 
-        SingletonMonoBehaviour<UIViewManager>.Instance.Common.ShowKnockDownPIns(knockDownCount);
+        SingletonMonoBehaviour<UIViewManager>.Instance.Common.ShowKnockDownPins(knockDownCount);
     }
     #endregion
 

@@ -18,18 +18,18 @@ public class UIEventDaily : UIView
         gameObject.SetActive(true);
 
         User user = AppManager.Instance.User;
-        List<EventDailyTable.Day> day = user.eventDaily.GetTable();
-        for (int i = 0; i < day.Count; i++)
+        List<EventDailyTable.Day> days = user.eventDaily.GetTable();
+        for (int i = 0; i < days.Count; i++)
         {
             if (i >= items.Count) break;
             var item = items[i];
             if (i + 1 <= user.eventDaily.ReceiveCount)
             {
-                SetItem(item, i, day[i], true, user.eventDaily.IsAvailableReceive(i + 1));
+                SetItem(item, i, days[i], true, user.eventDaily.IsAvailableReceive(i + 1));
             }
             else
             {
-                SetItem(item, i, day[i], false, user.eventDaily.IsAvailableReceive(i + 1));
+                SetItem(item, i, days[i], false, user.eventDaily.IsAvailableReceive(i + 1));
             }
         }
 

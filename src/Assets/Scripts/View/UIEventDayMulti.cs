@@ -43,7 +43,7 @@ public class UIEventDayMulti : UIView
 
     public override void InitView()
     {
-        m_ItemPool = PoolContainer.CreatePool("Ranking", gameObject, m_AllItemPrefab, transform.transform, 30);
+        m_ItemPool = PoolContainer.CreatePool("Ranking", gameObject, m_AllItemPrefab, transform, 30);
     }
 
     public override void ShowView()
@@ -66,11 +66,11 @@ public class UIEventDayMulti : UIView
             eventDayMultiRankingController.RequestScore(OnUpdateScore);
         }
 
-        var roketRewards = TableManager.Instance.GetRankingRewards();
+        var rankingRewards = TableManager.Instance.GetRankingRewards();
         for (int i = 0; i < m_Rewards.Count; i++)
         {
-            m_Rewards[i].Ranking.text = roketRewards[i].RankMin.ToString() + "-" + roketRewards[i].RankMax.ToString();
-            m_Rewards[i].Count.text = UtilString.GetComma(roketRewards[i].RewardCount);
+            m_Rewards[i].Ranking.text = rankingRewards[i].RankMin.ToString() + "-" + rankingRewards[i].RankMax.ToString();
+            m_Rewards[i].Count.text = UtilString.GetComma(rankingRewards[i].RewardCount);
         }
 
         m_MultiTable = TableManager.Instance.GetMulti(100);
@@ -96,13 +96,13 @@ public class UIEventDayMulti : UIView
     {
         if (success)
         {
-            var roketRewards = TableManager.Instance.GetRankingRewards();
+            var rankingRewards = TableManager.Instance.GetRankingRewards();
             long max = 10;
-            for (int i = 0; i < roketRewards.Count; i++)
+            for (int i = 0; i < rankingRewards.Count; i++)
             {
-                if (max < roketRewards[i].RankMax)
+                if (max < rankingRewards[i].RankMax)
                 {
-                    max = roketRewards[i].RankMax;
+                    max = rankingRewards[i].RankMax;
                 }
             }
 
@@ -262,17 +262,17 @@ public class UIEventDayMulti : UIView
         User user = AppManager.Instance.User;
         long rewardRanking = eventDayMultiRankingController.GetRewardRanking(user.uniqueId);
 
-        var roketRewards = TableManager.Instance.GetRankingRewards();
-        for (int i = 0; i < roketRewards.Count; i++)
+        var rankingRewards = TableManager.Instance.GetRankingRewards();
+        for (int i = 0; i < rankingRewards.Count; i++)
         {
-            if (rewardRanking >= roketRewards[i].RankMin && rewardRanking <= roketRewards[i].RankMax)
+            if (rewardRanking >= rankingRewards[i].RankMin && rewardRanking <= rankingRewards[i].RankMax)
             {
-                if (roketRewards[i].RewardType == ItemType.Gold)
+                if (rankingRewards[i].RewardType == ItemType.Gold)
                 {
-                    user.info.Gold += roketRewards[i].RewardCount;
+                    user.info.Gold += rankingRewards[i].RewardCount;
                     AppManager.Instance.SaveLocalData();
 
-                    UIViewManager.Instance.Top.ShowGoldMove(roketRewards[i].RewardCount, m_Reward.transform.position);
+                    UIViewManager.Instance.Top.ShowGoldMove(rankingRewards[i].RewardCount, m_Reward.transform.position);
 
                     eventDayMultiRankingController.ReceiveReward(user.uniqueId);
 

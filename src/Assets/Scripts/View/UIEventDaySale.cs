@@ -112,10 +112,10 @@ public class UIEventDaySale : MonoBehaviour
         ItemTable itemTable = TableManager.Instance.GetItem(id);
         if(itemTable != null)
         {
-            Action yesCB = () =>
+            Action cancelCB = () =>
             {
             };
-            Action noCB = () =>
+            Action okCB = () =>
             {
                 UpdateUI();
             };
@@ -125,7 +125,7 @@ public class UIEventDaySale : MonoBehaviour
             EventDaySale.DaySaleItem daySaleItem = eventDaySale.GetItem(id);
             if(daySaleItem != null)
             {
-                messageBox.Create(daySaleItem, noCB, yesCB);
+                messageBox.Create(daySaleItem, okCB, cancelCB);
             }
         }
     }

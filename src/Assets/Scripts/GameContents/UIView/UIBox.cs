@@ -35,7 +35,7 @@ public class UIBoxOpen : UIView
     int m_PickedIndex;
 
     int m_BoxId;
-    int m_CardType;
+    int m_RemainCardCount;
 
     public GameObject oneButtonRoot;
     public GameObject twoButtonRoot;
@@ -123,11 +123,11 @@ public class UIBoxOpen : UIView
 
         user.history.openBoxCount++;
 
-        m_CardType = m_PickedItems.Count;
+        m_RemainCardCount = m_PickedItems.Count;
         m_PickedIndex = 0;
         m_RewardGold = 0;
 
-        m_RemainCount.text = m_CardType.ToString();
+        m_RemainCount.text = m_RemainCardCount.ToString();
 
         for (int i = 0; i < m_PickedItems.Count; ++i)
         {
@@ -182,7 +182,7 @@ public class UIBoxOpen : UIView
 
         ShowItemDetail(m_PickedItems[m_PickedIndex]);
 
-        m_CardType--;
+        m_RemainCardCount--;
         m_PickedIndex++;
         showItem.gameObject.SetActive(false);
         m_BoxAnimator.SetTrigger("Open");
@@ -194,7 +194,7 @@ public class UIBoxOpen : UIView
         showItem.gameObject.SetActive(true);
 
         yield return new WaitForSeconds(0.5f);
-        m_RemainCount.text = m_CardType.ToString();
+        m_RemainCount.text = m_RemainCardCount.ToString();
 
         yield return new WaitUntil(() => m_BoxAnimator.GetCurrentAnimatorStateInfo(0).IsName("Chest_idle02"));
 
@@ -206,7 +206,7 @@ public class UIBoxOpen : UIView
     {
         ShowItemDetail(m_PickedItems[m_PickedIndex]);
 
-        m_CardType--;
+        m_RemainCardCount--;
         m_PickedIndex++;
         showItem.gameObject.SetActive(false);
 
@@ -223,7 +223,7 @@ public class UIBoxOpen : UIView
         showItem.gameObject.SetActive(true);
 
         yield return new WaitForSeconds(0.5f);
-        m_RemainCount.text = m_CardType.ToString();
+        m_RemainCount.text = m_RemainCardCount.ToString();
 
         yield return new WaitUntil(() => m_BoxAnimator.GetCurrentAnimatorStateInfo(0).IsName("Chest_idle02"));
         m_Fsm.ChangeState(State.OpenEnd);
@@ -300,7 +300,7 @@ public class UIBoxOpen : UIView
             showItem.name.text = UtilLocal.Get(ownItem.ItemTable.ItemName);
             showItem.bigName.text = UtilLocal.Get(ownItem.ItemTable.ItemName);
             showItem.curPiece.text = "x " + pickItem.receiveCount;
-            showItem.SetQualtity(pickItem.quality);
+            showItem.SetQuality(pickItem.quality);
 
             showItem.comp.SetActive(false);
             effect01.SetActive(false);
@@ -334,7 +334,7 @@ public class UIBoxOpen : UIView
             showItem.icon.sprite = SingletonMonoBehaviour<ResourceManager>.Instance.GetSprite("Icon_Gold");
             showItem.curPiece.text = "x " + pickItem.receiveCount;
             showItem.name.text = UtilLocal.Get(6);
-            showItem.SetQualtity(pickItem.quality);
+            showItem.SetQuality(pickItem.quality);
             showItem.itemDeailRoot.SetActive(false);
 
             SingletonMonoBehaviour<UIViewManager>.Instance.Top.SetGold(user.info.Gold, true);
@@ -365,14 +365,14 @@ public class UIBoxOpen : UIView
             resultItem.icon.sprite = SingletonMonoBehaviour<ResourceManager>.Instance.GetSprite(item.ItemTable.IconName);
             resultItem.name.text = UtilLocal.Get(item.ItemTable.ItemName);
             resultItem.curPiece.text = "x " + pickItem.receiveCount;
-            resultItem.SetQualtity(item.ItemTable.Quality);
+            resultItem.SetQuality(item.ItemTable.Quality);
         }
         else if (pickItem.itemType == ItemType.Gold)
         {
             resultItem.icon.sprite = SingletonMonoBehaviour<ResourceManager>.Instance.GetSprite("Icon_Gold");
             resultItem.curPiece.text = "x " + pickItem.receiveCount;
             resultItem.name.text = UtilLocal.Get(6);
-            resultItem.SetQualtity(pickItem.quality);
+            resultItem.SetQuality(pickItem.quality);
         }
     }
 
