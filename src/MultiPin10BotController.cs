@@ -101,7 +101,7 @@ public class MultiPin10BotController : BaseGameController
 
     private int m_CurFrame = 1;
 
-    private IEnumerator m_EmoCorountine;
+    private IEnumerator m_EmoCoroutine;
 
     public MultiPin10BotController()
     {
@@ -168,7 +168,7 @@ public class MultiPin10BotController : BaseGameController
         }
         m_UIMultiPlay.OnItemChanged = OnItemChanged;
         m_UIMultiPlay.OnCancecl = OnCancel;
-        m_UIMultiPlay.OnEmoticonChanged = OnEmoticionChanged;
+        m_UIMultiPlay.OnEmoticonChanged = OnEmoticonChanged;
         m_UIMultiPlay.SetActiveItemChange(false);
         m_UIMultiPlay.Init(m_TotalFrame);
         m_UIMultiPlay.top.SetTotalFee(m_MultiTable.fee*2);
@@ -893,7 +893,7 @@ public class MultiPin10BotController : BaseGameController
     }
 
     #region emoticon
-    private void OnEmoticionChanged(int id)
+    private void OnEmoticonChanged(int id)
     {
         ShowEmo(id);
     }
@@ -902,13 +902,13 @@ public class MultiPin10BotController : BaseGameController
     {
         m_UIMultiPlay.emoticon.ShowMe(id);
 
-        if (m_EmoCorountine != null)
+        if (m_EmoCoroutine != null)
         {
-            StopCoroutine(m_EmoCorountine);
-            m_EmoCorountine = null;
+            StopCoroutine(m_EmoCoroutine);
+            m_EmoCoroutine = null;
         }
-        m_EmoCorountine = CoShowOpponet();
-        StartCoroutine(m_EmoCorountine);
+        m_EmoCoroutine = CoShowOpponet();
+        StartCoroutine(m_EmoCoroutine);
     }
 
     private IEnumerator CoShowOpponet()

@@ -108,7 +108,7 @@ public class MultiPin10Controller : BaseGameController
         m_MultiTurnManager.OnRecvRollBall = OnRecvRollBall;
         m_MultiTurnManager.OnRecvRollFinish = OnRecvRollFinish;
         m_MultiTurnManager.OnRecvGameEnd = OnRecvGameEnd;
-        m_MultiTurnManager.OnRecvGutter = HItGutterByOpponet;
+        m_MultiTurnManager.OnRecvGutter = HitGutterByOpponet;
         m_MultiTurnManager.OnRecvEmoticon = ShowEmoByOpponet;
 
         m_MultiTurnManager.OnPhotonConnectedToMaster = OnConnectedToMaster;
@@ -131,7 +131,7 @@ public class MultiPin10Controller : BaseGameController
         m_UIMultiPlay.Init(m_TotalFrame);
         m_UIMultiPlay.OnItemChanged = OnItemChanged;
         m_UIMultiPlay.OnCancecl = OnCancel;
-        m_UIMultiPlay.OnEmoticonChanged = OnEmoticionChanged;
+        m_UIMultiPlay.OnEmoticonChanged = OnEmoticonChanged;
         m_UIMultiPlay.SetActiveItemChange(false);
 
         UIMultiStart ui = SingletonMonoBehaviour<UIViewManager>.Instance.PushView(typeof(UIMultiStart)) as UIMultiStart;
@@ -950,12 +950,12 @@ public class MultiPin10Controller : BaseGameController
         }
     }
 
-    void OnEmoticionChanged(int id)
+    void OnEmoticonChanged(int id)
     {
         ShowEmo(id);
     }
 
-    void HItGutterByOpponet()
+    void HitGutterByOpponet()
     {
         SingletonMonoBehaviour<UIViewManager>.Instance.Common.ShowTextNotice(UtilLocal.Get(105));
     }
