@@ -20,7 +20,7 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
     private List<Texture> m_BoxTextures = new List<Texture>();
     
     [SerializeField]
-    private List<Sprite> m_BotSprites = new List<Sprite>();
+    private List<Sprite> m_BotSpirtes = new List<Sprite>();
     
     public List<Sprite> PreLoadSprites
     {
@@ -30,8 +30,8 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
     
     public List<Sprite> BotSprites
     {
-        set { this.m_BotSprites = value; }
-        get { return this.m_BotSprites; }
+        set { this.m_BotSpirtes = value; }
+        get { return this.m_BotSpirtes; }
     }
     
     #endregion
@@ -228,13 +228,13 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
     {
         List<Sprite> selectedSprite = new List<Sprite>();
         
-        for(var i = 0; i < m_BotSprites.Count; i++)
+        for(var i = 0; i < m_BotSpirtes.Count; i++)
         {
             bool finded = false;
             
             for (var j = 0; j < exceptBots.Count; j++)
             {
-                if (m_BotSprites[i].name == exceptBots[j])
+                if (m_BotSpirtes[i].name == exceptBots[j])
                 {
                     finded = true;
                     break;
@@ -243,7 +243,7 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
 
             if (!finded)
             {
-                selectedSprite.Add(m_BotSprites[i]);
+                selectedSprite.Add(m_BotSpirtes[i]);
             }
         }
 
@@ -296,13 +296,13 @@ public class ResourceManager : SingletonMonoBehaviour<ResourceManager>
         {
             bool finded = false;
 
-            for(var i = 0; i < m_BotSprites.Count; i++)
+            for(var i = 0; i < m_BotSpirtes.Count; i++)
             {
-                if(m_BotSprites[i].name == imageUrl)
+                if(m_BotSpirtes[i].name == imageUrl)
                 {
                     if( target != null )
                     {
-                        target.sprite = m_BotSprites[i];
+                        target.sprite = m_BotSpirtes[i];
                         finded = true;
                     }
                     break;
