@@ -493,7 +493,7 @@ public class MultiPin10BotController : BaseGameController
         }
 
         m_ElapsedTimeInRoll += Time.unscaledDeltaTime;
-        m_UIMultiPlay.SetOpponetTimer(GetRemainingSecondsInRoll(), 15f);
+        m_UIMultiPlay.SetOpponetTimer(GetRemainingSecondsInRoll(), MultiTurnManager.Setting.RollDurationTime);
         if (m_BallController.transform.position.z > 0.1f)
         {
             m_UIMultiPlay.ShowTimer(false, true);
@@ -542,7 +542,7 @@ public class MultiPin10BotController : BaseGameController
         else
         {
             m_ElapsedTimeInRoll += Time.unscaledDeltaTime;
-            m_UIMultiPlay.SetMeTimer(GetRemainingSecondsInRoll(), 15f);
+            m_UIMultiPlay.SetMeTimer(GetRemainingSecondsInRoll(), MultiTurnManager.Setting.RollDurationTime);
 
             if (GetRemainingSecondsInRoll() <= 0f)
             {
@@ -863,7 +863,7 @@ public class MultiPin10BotController : BaseGameController
 
     public float GetRemainingSecondsInRoll()
     {
-        return Mathf.Max(0f, 15f - m_ElapsedTimeInRoll);
+        return Mathf.Max(0f, MultiTurnManager.Setting.RollDurationTime - m_ElapsedTimeInRoll);
     }
 
     private void OnApplicationPause(bool pause)
